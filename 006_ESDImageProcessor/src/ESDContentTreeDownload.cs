@@ -1,0 +1,221 @@
+using System;
+using System.IO;
+
+using System.Linq;
+using Welridex;
+using System.Security.Cryptography;
+
+namespace ESDImageProcessor
+{
+    public class ESDContentTreeDownload
+    {
+        public static byte[] GetFileHash(string fileName)
+        {
+            byte[] fileHash = null;
+            if (File.Exists(fileName))
+            {
+                using (HashAlgorithm hasher = new SHA1Managed())
+                {
+                    using (Stream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                    {
+                        fileHash = hasher.ComputeHash(stream);
+                    }
+                }
+
+
+            }
+           return fileHash;
+        }
+
+        public static byte[] GetOnlineHash(string fileName)
+        {
+            byte[] fileHash = null;
+            try
+            {
+                ESDImageProcessor.ESDWebService.ESDWebService service =
+                 new ESDImageProcessor.ESDWebService.ESDWebService();
+
+                service.Url = ESDImgProcessor.pWebserviceURL;
+
+                fileHash = service.DownloadContentFileHash(ESDImgProcessor.productID, ESDImgProcessor.productLine, fileName);
+
+            }
+            catch (Exception)
+            {
+            }
+
+            return fileHash;
+        }
+
+        public static bool CompareFileHash(string path, string fileName)
+        {
+            string localPath = path + "//" +fileName;
+            byte[] localHash = GetFileHash(localPath);
+
+            string onLinePath = localPath.Replace(ESDImgProcessor.appFolder, "");
+
+            byte[] onlineHash = GetOnlineHash(onLinePath);
+
+            return Enumerable.SequenceEqual(localHash, onlineHash);
+        }
+
+       
+       
+
+        public static bool UpdateFileFromOnline(string fullPath)
+        {
+
+            bool updated = false;
+            byte[] localHash = GetFileHash(fullPath);
+
+            string path = fullPath.Replace(ESDImgProcessor.userFolder, "");
+
+            try
+            {
+                ESDImageProcessor.ESDWebService.ESDWebService service =
+                 new ESDImageProcessor.ESDWebService.ESDWebService();
+
+                service.Url = ESDImgProcessor.pWebserviceURL;
+
+                Byte[] resultFile = service.DownloadContentFile(ESDImgProcessor.productID, ESDImgProcessor.productLine, path, localHash);
+                if (resultFile != null)
+                {
+                    if (Directory.Exists(Path.GetDirectoryName(fullPath)) == false)
+                    {
+                        Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
+                    }
+
+                    using (Stream stream = new FileStream(fullPath, FileMode.Create, FileAccess.Write))
+                    {
+                        stream.Write(resultFile, 0, resultFile.Length);
+
+                        updated = true;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return updated;
+        }
+
+        public static void CopyDirectoryTree(string root, string targetPath)
+        {
+           
+            String[] file = null;
+
+            try
+            {
+                if(!Directory.Exists(targetPath))
+                {
+                    Directory.CreateDirectory(targetPath);
+                }
+
+                file = Directory.GetFiles(root);
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                CSReportError.ReportError(e.Message);
+            }
+            catch (DirectoryNotFoundException e)
+            {
+                CSReportError.ReportError(e.Message);
+            }
+
+            if (file != null)
+            {
+                foreach (string f in file)
+                {
+                    string fileName = Path.GetFileName(f);
+                    string destFile = Path.Combine(targetPath, fileName);
+                    File.Copy(f, destFile, true);
+                }
+
+                DirectoryInfo rootDirs = new DirectoryInfo(root);
+
+                DirectoryInfo[] directorys = rootDirs.GetDirectories("*.*");
+
+                foreach (DirectoryInfo d in directorys)
+                {
+                    CopyDirectoryTree(d.FullName, targetPath + "\\" + d.Name);
+                }
+            }
+
+            
+        }
+
+        public static bool CopyThumbnailCache()
+        {
+            string targetPath = ESDImgProcessor.userFolder + "Layouts";
+            string targetPath1 = ESDImgProcessor.userFolder + "Graphics";
+            String sourcePath = ESDImgProcessor.appFolder + "\\ThumbCache\\Layouts";
+            String sourcePath1 = ESDImgProcessor.appFolder + "\\ThumbCache\\Graphics";
+            if (Directory.Exists(targetPath) == false)
+            {
+               
+                try
+                {
+                    if (!Directory.Exists(targetPath))
+                    {
+                        Directory.CreateDirectory(targetPath);
+                    }
+
+                    CopyDirectoryTree(sourcePath, targetPath);
+                }
+                catch (Exception e)
+                {
+                    CSReportError.ReportError("CopyThumbnailCache: Copy failed: Exception:" + e.Message);
+                }
+
+            }
+
+            if (Directory.Exists(targetPath1) == false)
+            {
+                try
+                {
+                    if (!Directory.Exists(targetPath1))
+                    {
+                        Directory.CreateDirectory(targetPath1);
+                    }
+
+                    CopyDirectoryTree(sourcePath, targetPath);
+                    CopyDirectoryTree(sourcePath1, targetPath1);
+                }
+                catch (Exception e)
+                {
+                    CSReportError.ReportError("CopyThumbnailCache: Copy failed: Exception:" + e.Message);
+                }
+
+                return true;
+            }
+
+            return false;
+        }
+
+        public static bool Contentsynchronization(string fileName)
+        {
+            
+            // Copy from server image have not been downloaded.
+            if (!File.Exists(fileName))
+            {
+                String sourceFile = fileName.Replace(ESDImgProcessor.userFolder, ESDImgProcessor.appFolder);
+                if (File.Exists(sourceFile))
+                {
+                    try
+                    {
+                        if (Directory.Exists(Path.GetDirectoryName(fileName)) == false)
+                        {
+                            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                        }
+                        File.Copy(sourceFile, fileName);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+
+            return UpdateFileFromOnline(fileName);
+        }
+    }
+}
