@@ -1,4 +1,5 @@
 using System;
+using Telranix.AddressBook.CommonUtil;
 
 namespace Telranix.AddressBook.DataLayer.BusinessObject
 {

@@ -1,5 +1,4 @@
 using System.Data.SqlServerCe;
-using Telranix.AddressBook.Globalization;
 using System;
 using Telranix.AddressBook.CommonUtil;
 
