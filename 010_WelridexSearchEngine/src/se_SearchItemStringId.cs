@@ -59,7 +59,9 @@ namespace Welridex.SearchEngine
 
         public override int GetHashCode()
         {
-            int iHash = m_Id.GetHashCode();
+            // Hashes without case, as Equals compares, so ids that differ only in case find the
+            // same dictionary entry.
+            int iHash = StringComparer.CurrentCultureIgnoreCase.GetHashCode(m_Id);
             return iHash;
         }
     }
