@@ -176,9 +176,16 @@ namespace UserExperience
 
                 // Uploads are asynchronous. Each file is deleted later by WebServiceCallBack, only
                 // once the server confirms it.
-                foreach (string logFile in binFileList)
+                if (Constants.zipFormat)
                 {
-                    SendLogFile(logFile);
+                    SendZippedLogFile(binFileList);
+                }
+                else
+                {
+                    foreach (string logFile in binFileList)
+                    {
+                        SendLogFile(logFile);
+                    }
                 }
             }
             catch (Exception eStart)
@@ -1059,7 +1066,7 @@ namespace UserExperience
                 binReader.Read(logByteArray, 0, logLen);
                 logData = logByteArray;
                 UserExperienceService wsService = new UserExperienceService();
-                wsService.Url = "http://userexperience.vendor.example/UserExperienceService.asmx";
+                wsService.Url = Settings.Default.UserExperienceRecorder_WebService_UserExperienceService;
                 wsService.ReceiveEventDataCompleted += new ReceiveEventDataCompletedEventHandler(WebServiceCallBack);
                 // The call is asynchronous. The file is not deleted here, only later, when
                 // WebServiceCallBack gets the server's list of saved names.
@@ -1153,7 +1160,7 @@ namespace UserExperience
             if (zippedLogData != null)
             {
                 UserExperienceService wsService = new UserExperienceService();
-                wsService.Url = "http://localhost/UserExperience/UserExperienceService.asmx";
+                wsService.Url = Settings.Default.UserExperienceRecorder_WebService_UserExperienceService;
                 // This call is synchronous. Unlike SendLogFile, the last argument is true for the
                 // zipped upload.
                 wsService.ReceiveEventData(zippedLogData, fileLength, sFiles, "Binary", true);
