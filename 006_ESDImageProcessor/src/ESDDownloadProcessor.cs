@@ -276,7 +276,7 @@ namespace ESDImageProcessor
                         {
                             try
                             {
-                                request = WebRequest.Create("http://www.softwarevendor.example");
+                                request = WebRequest.Create(ESDImgProcessor.pWebserviceURL);
                                 response = request.GetResponse();
                             }
                             catch (Exception)

@@ -16,7 +16,7 @@ namespace ESDImageProcessor
     /// collections in static dictionaries, and queues background downloads. The static state is
     /// shared by every instance.
     /// </summary>
-    public class ESDImgProcessor
+    public partial class ESDImgProcessor
     {
         public delegate void DoImageUpdateCallback();
 

@@ -60,12 +60,34 @@ namespace Stubs
         {
             StringBuilder body = new StringBuilder();
             for (int i = 0; i < elements.Length; i += 2)
-                body.AppendFormat("<{0}>{1}</{0}>", elements[i], System.Security.SecurityElement.Escape(Convert.ToString(elements[i + 1])));
+                if (elements[i + 1] != null)
+                    body.AppendFormat("<{0}>{1}</{0}>", elements[i], Xml(elements[i + 1]));
             byte[] answer = Encoding.UTF8.GetBytes(
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><"
                 + method + "Response xmlns=\"http://tempuri.org/\">" + body + "</" + method + "Response></soap:Body></soap:Envelope>");
             context.Response.ContentType = "text/xml; charset=utf-8";
             context.Response.OutputStream.Write(answer, 0, answer.Length);
+        }
+
+        /// <summary>
+        /// A value as SOAP writes it: base64 bytes, lower-case booleans, arrays as items.
+        /// </summary>
+        static string Xml(object value)
+        {
+            if (value is byte[])
+                return Convert.ToBase64String((byte[])value);
+            if (value is bool)
+                return (bool)value ? "true" : "false";
+            StringBuilder items = new StringBuilder();
+            if (value is int[])
+                foreach (int item in (int[])value)
+                    items.AppendFormat("<int>{0}</int>", item);
+            else if (value is string[])
+                foreach (string item in (string[])value)
+                    items.AppendFormat("<string>{0}</string>", System.Security.SecurityElement.Escape(item));
+            else
+                return System.Security.SecurityElement.Escape(Convert.ToString(value));
+            return items.ToString();
         }
 
         public void Dispose()
