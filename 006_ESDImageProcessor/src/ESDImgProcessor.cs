@@ -764,7 +764,7 @@ namespace ESDImageProcessor
         #endregion
 
         #region private methods
-        private ImageLocation GetDataFromLaxAexFile(string filePath, int nImgInx, int nThumbsize, ref byte[] data)
+        internal ImageLocation GetDataFromLaxAexFile(string filePath, int nImgInx, int nThumbsize, ref byte[] data)
         {
             // The result stays UserFolder unless an embedded thumbnail was actually read.
             ImageLocation result = ImageLocation.UserFolder;

@@ -316,6 +316,21 @@ namespace ContentBroswer.Core
             return new ObservableCollection<ContentItem>();
         }
 
+        /// <summary>
+        /// The contents of this category whose name holds the keyword (all of them for an empty
+        /// keyword); categories with a search index override it.
+        /// </summary>
+        public virtual System.Collections.Generic.List<ContentItem> GetSearchResult(string keyword)
+        {
+            System.Collections.Generic.List<ContentItem> results = new System.Collections.Generic.List<ContentItem>();
+            foreach (ContentItem item in ContentChildren)
+            {
+                if (String.IsNullOrEmpty(keyword) || (item.Name != null && item.Name.IndexOf(keyword, StringComparison.CurrentCultureIgnoreCase) >= 0))
+                    results.Add(item);
+            }
+            return results;
+        }
+
 
         /// <summary>
         /// Builds one level further down: the children of each direct child. It does nothing until

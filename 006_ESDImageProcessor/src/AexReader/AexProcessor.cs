@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ESDImageProcessor;
+
+namespace AexReader
+{
+    /// <summary>
+    /// Reads the items of a library file (.aex, .lax, .qax) for the content browser, through the
+    /// image library processor's table.
+    /// </summary>
+    public static class AexProcessor
+    {
+        /// <summary>
+        /// Receives each entry of a library in turn.
+        /// </summary>
+        public class EnumerateContext
+        {
+            public delegate void DataHandler(int id, byte[] data);
+
+            public DataHandler GotData;
+        }
+
+        /// <summary>
+        /// The thumbnail of the given size index (0, 1 or 2) of an image; null where none is embedded.
+        /// </summary>
+        public static byte[] ExtractThumbnailData(string path, int index, int sizeIndex)
+        {
+            ESDImgProcessor processor = new ESDImgProcessor();
+            byte[] data = null;
+            if (processor.GetImageCount(path) > 0)
+                processor.GetDataFromLaxAexFile(path, index, sizeIndex, ref data);
+            return data;
+        }
+
+        public static List<string> GetImageNameList(string path)
+        {
+            return new ESDImgProcessor().GetImageNameList(path);
+        }
+
+        /// <summary>
+        /// Hands each entry's id and data (inflated where stored compressed) to the context.
+        /// </summary>
+        public static void Enumerate(string path, EnumerateContext context)
+        {
+            if (new ESDImgProcessor().GetImageCount(path) == 0)
+                return;
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
+            {
+                foreach (ImageTableInfo info in ESDImgProcessor.imgLibDict[path])
+                {
+                    byte[] data = null;
+                    if (info.offsetImage > 0)
+                    {
+                        reader.BaseStream.Seek(info.offsetImage, SeekOrigin.Begin);
+                        int length = reader.ReadInt32();
+                        reader.ReadInt32();
+                        int mode = reader.ReadInt32();
+                        reader.ReadInt32();
+                        data = reader.ReadBytes(length - 12);
+                        if (mode == (int)ImageMode.ZLIB)
+                        {
+                            MemoryStream inflated = new MemoryStream();
+                            new zlib.ZOutputStream(inflated).Write(data, 0, data.Length);
+                            data = inflated.ToArray();
+                        }
+                    }
+                    context.GotData((int)info.imageID, data);
+                }
+            }
+        }
+    }
+}
