@@ -295,7 +295,7 @@ namespace ESDImageProcessor
             return nImgCnt;
         }
 
-        private long ExtractFileInfo(BinaryReader bReader, long imageTableStart, long count, string filePath)
+        internal long ExtractFileInfo(BinaryReader bReader, long imageTableStart, long count, string filePath)
         {
             //Image Table
             bReader.BaseStream.Seek(imageTableStart, SeekOrigin.Begin);
@@ -366,7 +366,7 @@ namespace ESDImageProcessor
             return listInfos.Count;
         }
 
-        private long ExtractFileHeader(byte[] fHeader, long fLength, ref long imageTableStart)
+        internal long ExtractFileHeader(byte[] fHeader, long fLength, ref long imageTableStart)
         {
             Byte[] cFingerPrint = new Byte[16];
             UInt32[] Headers = new UInt32[8];

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using ESDImageProcessor;
+using MonetData.Struct;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using Stubs;
 using Xunit;
@@ -46,7 +47,7 @@ namespace ReminderApp.Tests
             ESDImageProcessor.Properties.Settings.Default[name] = value;
         }
 
-        static byte[] Zlib(byte[] data)
+        internal static byte[] Zlib(byte[] data)
         {
             MemoryStream packed = new MemoryStream();
             using (DeflaterOutputStream deflater = new DeflaterOutputStream(packed))
@@ -58,7 +59,7 @@ namespace ReminderApp.Tests
         /// A library: header, then per image a 196 thumbnail record and an image record, then the
         /// image table, which ends the file.
         /// </summary>
-        static string WriteLibrary(string file, params Tuple<string, byte[], byte[], ImageMode, int>[] images)
+        internal static string WriteLibrary(string file, params Tuple<string, byte[], byte[], ImageMode, int>[] images)
         {
             MemoryStream body = new MemoryStream();
             BinaryWriter w = new BinaryWriter(body);
@@ -177,6 +178,12 @@ namespace ReminderApp.Tests
             Assert.True(ESDContentTreeDownload.UpdateFileFromOnline(content));
             Assert.Equal("<layout>new</layout>", File.ReadAllText(content));
             Assert.False(ESDContentTreeDownload.UpdateFileFromOnline(content));
+
+            // the bridge fetches a library image's graphic and points its location at the library
+            AEXLAXLocation tulip = new AEXLAXLocation { Path = app + "\\Graphics\\Flowers\\Tulip.png", Index = 2 };
+            new ESDBridge().AexGraphicDownloadLoc(tulip);
+            Assert.Equal(Tulip, File.ReadAllBytes(user + "\\\\Graphics\\Flowers\\Tulip.png"));
+            Assert.Equal(new[] { app + "\\Graphics\\Flowers.aex", "Tulip" }, new[] { tulip.Path, tulip.Name });
         }
 
         [Fact]

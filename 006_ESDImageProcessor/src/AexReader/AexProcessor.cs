@@ -43,10 +43,18 @@ namespace AexReader
         /// </summary>
         public static void Enumerate(string path, EnumerateContext context)
         {
-            if (new ESDImgProcessor().GetImageCount(path) == 0)
-                return;
+            ESDImgProcessor processor = new ESDImgProcessor();
             using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
             {
+                // quote libraries (.qax) share the image libraries' layout, which the processor
+                // reads only under .aex and .lax names
+                if (processor.GetImageCount(path) == 0)
+                {
+                    long tableStart = 0;
+                    long count = processor.ExtractFileHeader(reader.ReadBytes(ESDImgProcessor.fileHeaderSize), reader.BaseStream.Length, ref tableStart);
+                    if (count == 0 || processor.ExtractFileInfo(reader, tableStart, count, path) == 0)
+                        return;
+                }
                 foreach (ImageTableInfo info in ESDImgProcessor.imgLibDict[path])
                 {
                     byte[] data = null;
