@@ -7,6 +7,15 @@ namespace ReminderApp.Tests
     public class MonetDataTests
     {
         [Fact]
+        public void DpiHelperConvertsBetweenDeviceAndWpfPixels()
+        {
+            int dpi = PAShell.Helper.DPIHelper.DPI;
+            Assert.Equal(96.0, PAShell.Helper.DPIHelper.D2WPF(dpi));
+            Assert.Equal(dpi, PAShell.Helper.DPIHelper.WPF2D(96.0));
+            Assert.Equal(new System.Drawing.Rectangle(0, dpi, 2 * dpi, 0), PAShell.Helper.DPIHelper.WPF2D(0.4, 96.5, 192, 0.5));
+        }
+
+        [Fact]
         public void QuoteKeepsSectionsPerPosition()
         {
             QuotePositionType front = (QuotePositionType)1, inside = (QuotePositionType)2;
