@@ -4,15 +4,26 @@ namespace MonetData.Enum
 {
     public enum QuotePositionType { }
 
-    public enum VertAlignment { }
+    public enum VertAlignment { Top, Middle, Bottom }
 
-    public enum HorzAlignment { }
+    public enum HorzAlignment { Left, Center, Right, Justify }
 
     public enum CustomSpecialEffectVarType { }
 
     public enum CalendarSubType { }
 
     public enum BodyTextLinkEventType { }
+
+    /// <summary>
+    /// What is selected in a view. The shell's toolbars read the first set and the context menus
+    /// the second; both stand here.
+    /// </summary>
+    public enum SelectionType
+    {
+        None, BODY_TEXT, PHOTOFRAME, SHAPE, TITLE_TEXT, CALENDAR, IMAGE, VECTOR, FOLIO, COLLAGE,
+        TitleText, BodyText, Shape, Graphic, Photo, PlaceHolder, EditImageButton, PhotoFrame, Digit,
+        Multiple, Group
+    }
 }
 
 namespace MonetData.Enum.PrintingConfig
