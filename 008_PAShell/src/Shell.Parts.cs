@@ -5,6 +5,8 @@ using MonetData.ObjectProperty.Base;
 using MonetData.Struct;
 using MonetEngine;
 using MonetFramework;
+using Telranix.ContentBrowser.Extension.DiskItems;
+using Telranix.ContentBrowser.Extension.Misc;
 
 namespace PAShell
 {
@@ -30,6 +32,9 @@ namespace PAShell
             workspace.Content = view;
             MonetApplication.Me.ActiveView = view;
             MonetApplication.Me.MainWindow = this;
+            // the insert item pane browses the graphics library folder
+            libraryTree.MakeSureOnlyOneExpanded();
+            libraryTree.ItemsSource = new DiskCategoryItem { Path = ESDImageProcessor.ESDImgProcessor.graphicFolder, FileTypes = "*.png|*.jpg|*.gif|*.bmp" }.CategoryChildren;
             UpdateToolbar();
         }
 
