@@ -19,7 +19,35 @@ namespace PAShell.Toolbar
 
     public class ShapeEditPopupControl : EditToolbar { }
 
-    public class TitleTextEditPopupControl : EditToolbar { }
+    /// <summary>
+    /// The title text toolbar: its special-effect panels show the selected title's effect and
+    /// apply their choices to a preview.
+    /// </summary>
+    public class TitleTextEditPopupControl : EditToolbar
+    {
+        private readonly Feature.SpecialEffect.SPEffectZoom _zoom = new Feature.SpecialEffect.SPEffectZoom();
+        private readonly Feature.SpecialEffect.SPEffectStrata _strata = new Feature.SpecialEffect.SPEffectStrata();
+
+        public TitleTextEditPopupControl()
+        {
+            MonetEngine.MonetPreviewView preview = new MonetEngine.MonetPreviewView();
+            _zoom.PreviewView = preview;
+            _strata.PreviewView = preview;
+            // the preview shows each applied choice; the toolbar has nothing more to update
+            _zoom.SpecialEffectChanged += delegate { };
+            _strata.SpecialEffectChanged += delegate { };
+            Content = new StackPanel { Orientation = Orientation.Horizontal, Children = { _zoom, _strata } };
+            DataContextChanged += (s, e) =>
+            {
+                MonetData.ObjectProperty.ElementProperty.TitleText title = e.NewValue as MonetData.ObjectProperty.ElementProperty.TitleText;
+                if (title != null)
+                {
+                    _zoom.SetSpecialEffect(title.CustomSpecialEffect);
+                    _strata.SetSpecialEffect(title.CustomSpecialEffect);
+                }
+            };
+        }
+    }
 
     public class CalendarPopupControl : EditToolbar { }
 
