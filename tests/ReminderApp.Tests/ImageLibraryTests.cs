@@ -110,6 +110,9 @@ namespace ReminderApp.Tests
             Assert.Equal(2, processor.GetImageIndexFromName("Tulip.png", lax));
             Assert.Equal(new[] { "Rose", "Tulip" }, processor.GetImageNameList(lax));
             Assert.Equal(new byte[] { 4, 5 }, processor.GetThumbnailDataFromLaxAex(lax, 2));
+            // the content browser's reader takes the same thumbnail by size index (2 is the 196 size)
+            Assert.Equal(new byte[] { 4, 5 }, AexReader.AexProcessor.ExtractThumbnailData(lax, 1, 2));
+            Assert.Null(AexReader.AexProcessor.ExtractThumbnailData(lax, 1, 0));
             Assert.Equal(0, processor.GetImageCount(Path.Combine(app, "Missing.lax")));
 
             // a thumbnail collection: count, then index, start and length per entry. The collection's
