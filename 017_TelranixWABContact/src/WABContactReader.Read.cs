@@ -58,14 +58,13 @@ namespace Telranix.WABContact
 			List<Contact> contacts = new List<Contact>();
 			if (!Connect())
 				return contacts;
-			void** book = _pAddrBook->lpVtbl;
-			uint cbEID, objType;
+			uint cbEID;
 			byte* lpEID;
 			IUnknown* container = null;
 			IUnknown* table = null;
 			// IAddrBook::GetPAB, then OpenEntry on its entry id
-			if (((delegate* unmanaged[Stdcall]<IAddrBook*, uint*, byte**, int>)book[25])(_pAddrBook, &cbEID, &lpEID) < 0
-				|| ((delegate* unmanaged[Stdcall]<IAddrBook*, uint, byte*, Guid*, uint, uint*, IUnknown**, int>)book[14])(_pAddrBook, cbEID, lpEID, null, 0, &objType, &container) < 0)
+			if (((delegate* unmanaged[Stdcall]<IAddrBook*, uint*, byte**, int>)_pAddrBook->lpVtbl[25])(_pAddrBook, &cbEID, &lpEID) < 0
+				|| !OpenEntry(cbEID, lpEID, &container))
 				return contacts;
 			// IMAPIContainer::GetContentsTable
 			if (((delegate* unmanaged[Stdcall]<IUnknown*, uint, IUnknown**, int>)container->lpVtbl[14])(container, 0, &table) >= 0)
@@ -100,10 +99,10 @@ namespace Telranix.WABContact
 			}
 			if (objectType != (int)HexdecimalConstants.MAPI_MAILUSER || entryID.lpb == null)
 				return null;
-			uint objType, count;
+			uint count;
 			IUnknown* user;
 			_SPropValue* props;
-			if (((delegate* unmanaged[Stdcall]<IAddrBook*, uint, byte*, Guid*, uint, uint*, IUnknown**, int>)_pAddrBook->lpVtbl[14])(_pAddrBook, entryID.cb, entryID.lpb, null, 0, &objType, &user) < 0)
+			if (!OpenEntry(entryID.cb, entryID.lpb, &user))
 				return null;
 			Contact contact = null;
 			// IMAPIProp::GetProps with no tag list returns every property
@@ -111,6 +110,16 @@ namespace Telranix.WABContact
 				contact = ContactFromProp(count, props);
 			Release(user);
 			return contact;
+		}
+
+		/// <summary>
+		/// IAddrBook::OpenEntry: opens the object an entry id names.
+		/// </summary>
+		unsafe bool OpenEntry(uint cbEntryID, byte* lpEntryID, IUnknown** opened)
+		{
+			uint objType;
+			return ((delegate* unmanaged[Stdcall]<IAddrBook*, uint, byte*, Guid*, uint, uint*, IUnknown**, int>)_pAddrBook->lpVtbl[14])(
+				_pAddrBook, cbEntryID, lpEntryID, null, 0, &objType, opened) >= 0;
 		}
 
 		unsafe static void Release(IUnknown* unknown)
