@@ -66,10 +66,11 @@ namespace Stubs
             }
             else if (method == "DownloadFileSize")
             {
-                string[] found = request.GetElementsByTagName("fileNames", "http://tempuri.org/")[0].ChildNodes
-                    .Cast<XmlNode>().Select(n => n.InnerText).Where(n => n.Length > 0 && Find(n) != null).ToArray();
-                WriteSoap(context, method, "DownloadFileSizeResult", found.Length, "fileNames", found,
-                          "fileSizes", found.Select(n => (int)new FileInfo(Find(n)).Length).ToArray());
+                var found = request.GetElementsByTagName("fileNames", "http://tempuri.org/")[0].ChildNodes
+                    .Cast<XmlNode>().Where(n => n.InnerText.Length > 0)
+                    .Select(n => new { Name = n.InnerText, File = Find(n.InnerText) }).Where(f => f.File != null).ToArray();
+                WriteSoap(context, method, "DownloadFileSizeResult", found.Length, "fileNames", found.Select(f => f.Name).ToArray(),
+                          "fileSizes", found.Select(f => (int)new FileInfo(f.File).Length).ToArray());
             }
             else if (method == "DownloadContentFileHash")
             {
