@@ -38,12 +38,14 @@ namespace Stubs
             if (request.GetElementsByTagName("GetUpdateIds", "http://tempuri.org/").Count > 0)
             {
                 string version = string.Join(".", new[] { "major", "minor", "build", "revision" }.Select(n => Value(request, n)));
-                string[] ids = Rows().Where(r => r[0] == Value(request, "productId") && r[1] == version)
+                string productId = Value(request, "productId");
+                string[] ids = Rows().Where(r => r[0] == productId && r[1] == version)
                                      .Select(r => r[2]).ToArray();
                 WriteSoap(context, "GetUpdateIds", "GetUpdateIdsResult", ids.Length + ":" + string.Join(",", ids));
                 return;
             }
-            string[] row = Rows().FirstOrDefault(r => r[2] == Value(request, "updateId"));
+            string updateId = Value(request, "updateId");
+            string[] row = Rows().FirstOrDefault(r => r[2] == updateId);
             if (row == null)
                 WriteSoap(context, "GetUpdateInfo", "GetUpdateInfoResult", -1, "severity", 0, "type", 0);
             else
