@@ -75,6 +75,29 @@ namespace ReminderApp.Tests
         }
 
         [Fact]
+        public void EditingContactKeepsItsRemindersAndTheirSnooze()
+        {
+            TestDb.Open();
+            ITaskProvider provider = new ReminderTaskProvider();
+            Contact ann = TestDb.NewContact("Ann", Today.AddYears(-30), -1);
+            ContactDao.Insert(ann);
+            List<ITask> scheduled = provider.Tasks;
+            ReminderTask task = (ReminderTask)scheduled.Single();
+            Guid guid = task.ReminderEvent.GUID;
+            task.ReminderEvent.InSnoozing = true;
+            task.ReminderEvent.Trigger.OcurrsWhen = DateTime.Now.Add(task.ReminderEvent.SnoozeInterval);
+            ((ITask)task).OnTaskComplete();
+
+            ann.Phone = "555-0100";
+            ContactDao.Update(ann);
+            provider.SynchronizeTasks(scheduled, new List<ITask>());
+
+            Assert.Same(task, scheduled.Single());
+            Assert.True(task.ReminderEvent.InSnoozing);
+            Assert.Equal(guid, ContactEventReminderDao.GetRemindersTillDate(Today).Single().GUID);
+        }
+
+        [Fact]
         public void SynchronizeAddsNewRemovesFinishedAndMarksRunningTasks()
         {
             TestDb.Open();

@@ -36,11 +36,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
             if (_initialized) return;
             _initialized = true;
             ContactDao.InsertContactEvent += InsertReminderEvents;
-            ContactDao.UpdateContactEvent += delegate(Contact contact)
-            {
-                DeleteReminderEvents(contact);
-                InsertReminderEvents(contact);
-            };
+            ContactDao.UpdateContactEvent += UpdateReminderEvents;
             ContactDao.DeleteContactEvent += DeleteReminderEvents;
         }
 
@@ -52,6 +48,55 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                 reminderEvent.TargetObj = contact;
                 InsertReminderEvent(reminderEvent);
             }
+        }
+
+        /// <summary>
+        /// A stored event keeps its GUID and rows, and only a changed one gets a new trigger, so the
+        /// scheduler sees the same task again; new events are inserted and dropped ones deleted.
+        /// </summary>
+        private static void UpdateReminderEvents(Contact contact)
+        {
+            Dictionary<int, ReminderEvent> stored = new Dictionary<int, ReminderEvent>();
+            using (DbConnection conn = _currentDb.OpenConnection())
+            {
+                using (DbCommand cmd = DbCommandFactory.SelectByField(conn, ContactEventReminderTableSchema.TableName,
+                    ContactEventReminderTableSchema.ContactIDField.Name, DbCommandFactory.op_equal, contact.ContactID))
+                using (DbDataReader dr = cmd.ExecuteReader())
+                    while (dr.Read())
+                    {
+                        ReminderEvent old = GetOneRowFromDataReader(dr);
+                        stored[old.ReminderEventID] = old;
+                    }
+                foreach (ReminderEvent old in stored.Values)
+                    using (DbCommand cmd = DbCommandFactory.SelectByField(conn, ScheduleTableSchema.TableName,
+                        ScheduleTableSchema.IDField.Name, DbCommandFactory.op_equal, old.ScheduleID))
+                        foreach (DataRow row in CurrentDb.GetDataTable(cmd).Rows)
+                            old.EventType = DbDataType.DbValue2String(row[ScheduleTableSchema.EventTypeField.Name]);
+                foreach (ReminderEvent reminderEvent in contact.ReminderEvents)
+                {
+                    ReminderEvent old;
+                    reminderEvent.ContactID = contact.ContactID;
+                    reminderEvent.TargetObj = contact;
+                    if (!stored.TryGetValue(reminderEvent.ReminderEventID, out old))
+                    {
+                        InsertReminderEvent(reminderEvent);
+                        continue;
+                    }
+                    stored.Remove(old.ReminderEventID);
+                    if (reminderEvent.BusinessValueEquals(old)) continue;
+                    reminderEvent.ResetGUID();
+                    reminderEvent.GUID = old.GUID;
+                    reminderEvent.ScheduleID = old.ScheduleID;
+                    reminderEvent.Trigger = null;
+                    reminderEvent.GenerateTrigger();
+                    ScheduleDao.Update(conn, old.ScheduleID, reminderEvent.EventType, reminderEvent.Trigger);
+                    DbCommandFactory.UpdateByID(conn, ContactEventReminderTableSchema.TableName, GetFieldValueList(reminderEvent),
+                        new KeyValuePair<string, int>(ContactEventReminderTableSchema.ContactEventReminderIDField.Name,
+                            old.ReminderEventID)).ExecuteNonQuery();
+                }
+            }
+            foreach (ReminderEvent old in stored.Values)
+                DeleteReminderEvent(old);
         }
 
         private static void DeleteReminderEvents(Contact contact)
