@@ -14,7 +14,7 @@ namespace ESDImageProcessor
         {
             Settings settings = Settings.Default;
             appFolder = settings.AppFolder.Length > 0 ? settings.AppFolder
-                        : AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/');
+                        : AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + "\\";
             userFolder = settings.UserFolder.Length > 0 ? settings.UserFolder
                          : localUserFolder + "\\Telranix\\Content\\";
             graphicFolder = settings.GraphicFolder.Length > 0 ? settings.GraphicFolder : userFolder + "Graphics\\";

@@ -123,7 +123,8 @@ namespace ESDImageProcessor
         }
 
         /// <summary>
-        /// Returns the 1-based position of the first entry whose name matches exactly, with case.
+        /// Returns the 1-based position of the first entry whose name matches exactly, with case, or 0
+        /// when none matches.
         /// </summary>
         public int GetImageIndexFromName(string imageName, string filePath)
         {
@@ -140,10 +141,10 @@ namespace ESDImageProcessor
                 ++nImaIdx;
                 if (imagInfo.orgImageName == imageName)
                 {
-                    break;
+                    return nImaIdx;
                 }
             }
-            return nImaIdx;
+            return 0;
         }
 
         public List<string> GetImageNameList(string filePath)

@@ -108,11 +108,13 @@ namespace ReminderApp.Tests
             Assert.Equal("012Rose.png", processor.GetImageName(1, lax));
             Assert.Equal("", processor.GetImageName(3, lax));
             Assert.Equal(2, processor.GetImageIndexFromName("Tulip.png", lax));
+            Assert.Equal(0, processor.GetImageIndexFromName("Lily.png", lax));
             Assert.Equal(new[] { "Rose", "Tulip" }, processor.GetImageNameList(lax));
             Assert.Equal(new byte[] { 4, 5 }, processor.GetThumbnailDataFromLaxAex(lax, 2));
             // the content browser's reader takes the same thumbnail by size index (2 is the 196 size)
-            Assert.Equal(new byte[] { 4, 5 }, AexReader.AexProcessor.ExtractThumbnailData(lax, 1, 2));
-            Assert.Null(AexReader.AexProcessor.ExtractThumbnailData(lax, 1, 0));
+            Assert.Equal(new byte[] { 1, 2, 3 }, AexReader.AexProcessor.ExtractThumbnailData(lax, 1, 2));
+            Assert.Equal(new byte[] { 4, 5 }, AexReader.AexProcessor.ExtractThumbnailData(lax, 2, 2));
+            Assert.Null(AexReader.AexProcessor.ExtractThumbnailData(lax, 2, 0));
             Assert.Equal(0, processor.GetImageCount(Path.Combine(app, "Missing.lax")));
 
             // a thumbnail collection: count, then index, start and length per entry. The collection's
@@ -142,6 +144,20 @@ namespace ReminderApp.Tests
             Assert.True(processor.ExtractImageFromLax(lax, 2, tulip));
             Assert.Equal(Rose, File.ReadAllBytes(rose));
             Assert.Equal(Tulip, File.ReadAllBytes(tulip));
+
+            // with no AppFolder set, a user-folder library is read from the program's folder
+            Set("AppFolder", "");
+            processor.Start();
+            string name = "Cards-" + Guid.NewGuid().ToString("N") + ".lax";
+            File.Copy(lax, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name));
+            try
+            {
+                Assert.True(processor.ExtractImageFromLax(user + "\\" + name, 2, tulip));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name));
+            }
         }
 
         [Fact]

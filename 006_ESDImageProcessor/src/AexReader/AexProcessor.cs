@@ -22,14 +22,17 @@ namespace AexReader
         }
 
         /// <summary>
-        /// The thumbnail of the given size index (0, 1 or 2) of an image; null where none is embedded.
+        /// The thumbnail of the given size index (0, 1 or 2) of the image at a 1-based index; null where
+        /// none is embedded.
         /// </summary>
         public static byte[] ExtractThumbnailData(string path, int index, int sizeIndex)
         {
             ESDImgProcessor processor = new ESDImgProcessor();
             byte[] data = null;
+            // GetDataFromLaxAexFile counts a .lax outside the blank layouts from 0
+            bool fromZero = path.Contains(".lax") && !path.Contains("layouts - blanks\\en-us");
             if (processor.GetImageCount(path) > 0)
-                processor.GetDataFromLaxAexFile(path, index, sizeIndex, ref data);
+                processor.GetDataFromLaxAexFile(path, fromZero ? index - 1 : index, sizeIndex, ref data);
             return data;
         }
 
