@@ -389,6 +389,7 @@ namespace Telranix.ContentBrowser.Extension
                         foreach (se_SearchIndex<se_SearchItemIntId> si in _searchIndexList)
                         {
                             var items = si.QueryItemsBySearchExpression(keyword);
+                            if (items == null) continue;
 
                             // Index ids are offset from list positions by GetSearchIndexBase: with
                             // base 1, id 3 selects ContentChildren[2]; ids that fall outside the
@@ -667,6 +668,19 @@ namespace Telranix.ContentBrowser.Extension
             {
                 SortCategoriesByName(ci, comparer);
             }
+        }
+
+        /// <summary>
+        /// Each node holds its own lists, which LoadCategoryNode fills.
+        /// </summary>
+        public override System.Collections.ObjectModel.ObservableCollection<CategoryItem> BuildCategoryChildrenOverride()
+        {
+            return new System.Collections.ObjectModel.ObservableCollection<CategoryItem>();
+        }
+
+        public override System.Collections.ObjectModel.ObservableCollection<ContentItem> BuildContentChildrenOverride()
+        {
+            return new System.Collections.ObjectModel.ObservableCollection<ContentItem>();
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using ContentBroswer.Core;
 using ESDImageProcessor;
+using Telranix.ContentBrowser.Extension.LibraryItems;
 using Telranix.ContentBrowser.Extension.QuoteItems;
 using Welridex.SearchEngine;
 using Xunit;
@@ -37,6 +38,24 @@ namespace ReminderApp.Tests
 
             friends.SearchKeyword = "Smile";
             Assert.Equal(new[] { "quote_2" }, friends.SearchResult.Select(c => c.Name));
+            friends.SearchKeyword = "  ";
+            Assert.Empty(friends.SearchResult);
+        }
+
+        [Fact]
+        public void LibraryTreeGivesEachCategoryItsOwnChildren()
+        {
+            Directory.CreateDirectory(root);
+            string xml = Path.Combine(root, "ContentTree.xml");
+            File.WriteAllText(xml, "<tree><cat name='Home'><cat name='Roses' path='Roses'/>" +
+                "<cat name='Birds' path='Birds'><cat name='Owls' path='Owls'/></cat><cat name='Cats' path='Cats'/></cat></tree>");
+            LibraryCategoryItem home = new LibraryCategoryItem();
+            home.LoadContentTree(xml);
+
+            Assert.Equal(new[] { "Birds", "Cats", "Roses" }, home.CategoryChildren.Select(c => c.Name));
+            Assert.Equal(new[] { "Owls" }, home.CategoryChildren[0].CategoryChildren.Select(c => c.Name));
+            Assert.Empty(home.CategoryChildren[1].CategoryChildren);
+            Assert.Empty(new LibraryCategoryItem().CategoryChildren);
         }
 
         [Fact]

@@ -42,6 +42,7 @@ namespace Telranix.ContentBrowser.Extension.QuoteItems
             se_SearchResult<se_SearchItemIntId> lstResult = null;
             lstResult = m_SearchIndex.QueryItemsBySearchExpression(strSearch);
             List<ContentItem> lstContent = new List<ContentItem>();
+            if (lstResult == null) return new ObservableCollection<ContentItem>(lstContent);
 
             foreach (se_SearchItemIntId searchItem in lstResult)
             {

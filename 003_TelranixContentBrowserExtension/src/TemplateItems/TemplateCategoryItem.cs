@@ -301,6 +301,8 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             }
 
             ObservableCollection<ContentItem> children = new ObservableCollection<ContentItem>();
+            // a blank expression gives no result from any index
+            if (results == null) return children;
 
             foreach(se_SearchItemIntId id in results)
             {
