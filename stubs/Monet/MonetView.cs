@@ -66,10 +66,28 @@ namespace MonetEngine
             return selection == null ? null : selection.Property;
         }
 
-        /// <summary>The selection's type; Multiple for several objects, None for none.</summary>
+        /// <summary>
+        /// The selection's type in the view's names (those the context menus are chosen by); Multiple
+        /// for several objects, None for none, and the object's own type where the view has no name.
+        /// </summary>
         public SelectionType SelectionType
         {
-            get { return Selection.Count == 0 ? SelectionType.None : Selection.Count > 1 ? SelectionType.Multiple : Selection[0].Type; }
+            get
+            {
+                if (Selection.Count != 1)
+                    return Selection.Count == 0 ? SelectionType.None : SelectionType.Multiple;
+                switch (Selection[0].Type)
+                {
+                    case SelectionType.TITLE_TEXT: return SelectionType.TitleText;
+                    case SelectionType.BODY_TEXT: return SelectionType.BodyText;
+                    case SelectionType.SHAPE: return SelectionType.Shape;
+                    case SelectionType.PHOTOFRAME: return SelectionType.PhotoFrame;
+                    case SelectionType.IMAGE: return SelectionType.Photo;
+                    case SelectionType.VECTOR: return SelectionType.Graphic;
+                    case SelectionType.CALENDAR: return SelectionType.Digit;
+                    default: return Selection[0].Type;
+                }
+            }
         }
     }
 

@@ -18,5 +18,15 @@ namespace PAShell.Control.ColorUI
         public ColorPanelType ColorPanelType { get; set; }
 
         public TabbedCombinedColorPicker Picker { get; private set; }
+
+        /// <summary>
+        /// The close box hides the window, so the shell can show it again.
+        /// </summary>
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            e.Cancel = true;
+            Hide();
+        }
     }
 }
