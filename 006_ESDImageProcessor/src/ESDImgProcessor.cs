@@ -1312,7 +1312,7 @@ namespace ESDImageProcessor
             return returnData;
         }
 
-        private bool UnCompressData(FileStream outMs, Byte[] imageData)
+        internal bool UnCompressData(Stream outMs, Byte[] imageData)
         {
             bool success = true;
             zlib.ZOutputStream decompressionStream = null;

@@ -72,7 +72,7 @@ namespace AexReader
                         if (mode == (int)ImageMode.ZLIB)
                         {
                             MemoryStream inflated = new MemoryStream();
-                            new zlib.ZOutputStream(inflated).Write(data, 0, data.Length);
+                            processor.UnCompressData(inflated, data);
                             data = inflated.ToArray();
                         }
                     }
