@@ -73,6 +73,14 @@ namespace Telranix.ReminderApp
             }
             return _notifyWindow;
         }
+        /// <summary>
+        /// The window if one has been created; null before the first reminder. It creates nothing,
+        /// so any thread may read it.
+        /// </summary>
+        internal static NotifyWindow ExistingInstance
+        {
+            get { return _notifyWindow; }
+        }
         private NotifyWindow()
         {
             InitializeComponent();

@@ -128,8 +128,9 @@ namespace Telranix.ReminderApp
                 AddressBook.CommonUtil.Win32APIs.CloseHandle(hEventScheduleProcess);
             }
             // The tray icon is hidden before shutdown so that it does not stay in the tray after
-            // the process ends.
-            NotifyWindow notifyWindow = NotifyWindow.GetInstance();
+            // the process ends. The window is only read: creating it here, on this non-STA thread,
+            // would throw before the shutdown.
+            NotifyWindow notifyWindow = NotifyWindow.ExistingInstance;
             if (notifyWindow != null)
                 notifyWindow.NotifyTray.Visible = false;
             Instance.Dispatcher.InvokeShutdown();
