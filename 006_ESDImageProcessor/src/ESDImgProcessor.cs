@@ -765,14 +765,21 @@ namespace ESDImageProcessor
         #endregion
 
         #region private methods
+        /// <summary>
+        /// A .lax outside "layouts - blanks\en-us" is indexed from 0; every other archive is
+        /// indexed from 1.
+        /// </summary>
+        internal static bool IndexedFromZero(string filePath)
+        {
+            return filePath.Contains(".lax") && !filePath.Contains("layouts - blanks\\en-us");
+        }
+
         internal ImageLocation GetDataFromLaxAexFile(string filePath, int nImgInx, int nThumbsize, ref byte[] data)
         {
             // The result stays UserFolder unless an embedded thumbnail was actually read.
             ImageLocation result = ImageLocation.UserFolder;
             int nImageInx = 0;
-            // A .lax outside "layouts - blanks\en-us" is indexed from 0; every other archive is
-            // indexed from 1.
-            if (filePath.Contains(".lax") && !filePath.Contains("layouts - blanks\\en-us"))
+            if (IndexedFromZero(filePath))
             {
                 nImageInx = nImgInx;
             }

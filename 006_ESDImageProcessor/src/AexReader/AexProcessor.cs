@@ -29,10 +29,8 @@ namespace AexReader
         {
             ESDImgProcessor processor = new ESDImgProcessor();
             byte[] data = null;
-            // GetDataFromLaxAexFile counts a .lax outside the blank layouts from 0
-            bool fromZero = path.Contains(".lax") && !path.Contains("layouts - blanks\\en-us");
             if (processor.GetImageCount(path) > 0)
-                processor.GetDataFromLaxAexFile(path, fromZero ? index - 1 : index, sizeIndex, ref data);
+                processor.GetDataFromLaxAexFile(path, ESDImgProcessor.IndexedFromZero(path) ? index - 1 : index, sizeIndex, ref data);
             return data;
         }
 
