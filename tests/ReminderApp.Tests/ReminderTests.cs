@@ -75,6 +75,21 @@ namespace ReminderApp.Tests
         }
 
         [Fact]
+        public void BatchInsertTellsListenersOnlyOfStoredContacts()
+        {
+            TestDb.Open();
+            List<string> heard = new List<string>();
+            ContactDao.ContactDaoEventHandler listener = c => { heard.Add(c.FirstName); if (c.FirstName == "Bob") throw new InvalidOperationException(); };
+            ContactDao.InsertContactEvent += listener;
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => ContactDao.BatchInsert(new[] { new Contact { FirstName = "Ann" }, new Contact { FirstName = "Bob" } }, null));
+            }
+            finally { ContactDao.InsertContactEvent -= listener; }
+            Assert.Equal(heard, ContactDao.GetAllContacts().Select(c => c.FirstName).OrderBy(n => n));
+        }
+
+        [Fact]
         public void EditingContactKeepsItsRemindersAndTheirSnooze()
         {
             TestDb.Open();
@@ -120,6 +135,23 @@ namespace ReminderApp.Tests
             Assert.False(bobTask.HasNextTime);
             bobTask.OnTaskComplete();
             Assert.Equal(new[] { "Ann", "Bob", "Cid" }, scheduled.Select(Name).OrderBy(n => n));
+        }
+
+        static Trigger AdvanceTrigger(DateTime eventDate, int days)
+        {
+            ReminderEvent reminder = new ReminderEvent("Birthday") { EventDate = eventDate, InAdvanceDays = TimeSpan.FromDays(days) };
+            reminder.GenerateTrigger();
+            return reminder.Trigger;
+        }
+
+        [Fact]
+        public void AdvanceAlertKeepsCalendarOrderAndMovesToTodayInAnyYear()
+        {
+            Assert.Equal(Today, AdvanceTrigger(Today.AddDays(1).AddYears(-30), 3).OcurrsWhen.Value.Date);
+            Trigger january = AdvanceTrigger(new DateTime(1990, 1, 5), 10);
+            Assert.Equal(new[] { 1, 12 }, january.MonthlyData.Months);
+            Assert.Equal(new[] { "5", "26" }, january.MonthlyData.DaysOfMonth);
+            Assert.Equal(new[] { 2, 3 }, AdvanceTrigger(new DateTime(1992, 3, 1), 1).MonthlyData.Months);
         }
 
         [Fact]

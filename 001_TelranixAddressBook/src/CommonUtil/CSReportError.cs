@@ -26,14 +26,14 @@ namespace Telranix.AddressBook.CommonUtil
 		{ 
 			public uint dwOemId; 
 			public uint dwPageSize;
-			public uint lpMinimumApplicationAddress;
-			public uint lpMaximumApplicationAddress;
-			public uint dwActiveProcessorMask;
+			public IntPtr lpMinimumApplicationAddress;
+			public IntPtr lpMaximumApplicationAddress;
+			public UIntPtr dwActiveProcessorMask;
 			public uint dwNumberOfProcessors;
 			public uint dwProcessorType;
 			public uint dwAllocationGranularity;
-			public uint dwProcessorLevel;
-			public uint dwProcessorRevision; 
+			public ushort dwProcessorLevel;
+			public ushort dwProcessorRevision; 
 		}
 		[DllImport("Kernel32.dll")]
 		public static extern void GetSystemInfo(
@@ -510,6 +510,7 @@ namespace Telranix.AddressBook.CommonUtil
 			{
 				strMinorExcelVersion = "0";
 			}
+			registryKeyOfficeApp.Close();
 			int nMinorExcelVersion = Convert.ToInt32(strMinorExcelVersion);
 			switch(nMinorExcelVersion)
 			{
@@ -586,13 +587,14 @@ namespace Telranix.AddressBook.CommonUtil
 			{
 				nVersion = 0;
 			}
+			RegisteryKeyAol.Close();
 
 			return (nVersion);
 		}
 
 		/// <summary>
 		/// Returns true with a version string when the DLL is found. Loaded modules are checked
-		/// first by exact, case-sensitive name. Otherwise a load by name is tried, and any
+		/// first by name, ignoring case. Otherwise the file in the system folder is read, and any
 		/// exception gives false.
 		/// </summary>
 		public static bool GetDllVersion(string strDllName, ref String strDllVersion)
@@ -604,7 +606,7 @@ namespace Telranix.AddressBook.CommonUtil
 				// Look for the dll in the process, which might not appear if not loaded.
 				foreach (ProcessModule thisModule in currentProcess.Modules)
 				{
-					if (strDllName == thisModule.ModuleName)
+					if (string.Equals(strDllName, thisModule.ModuleName, StringComparison.OrdinalIgnoreCase))
 					{
 						strDllVersion = thisModule.FileVersionInfo.FileVersion.ToString();
 						bFound = true;
@@ -613,11 +615,10 @@ namespace Telranix.AddressBook.CommonUtil
 				}
 				if (!bFound)
 				{
-					// Not found in process so use generic laod to get the assembly info.
+					// Not found in process so read the version of the file in the system folder.
 					// Caveat - this might not report exactly the same as the process load.
 					//
-					Assembly assembly = Assembly.Load(strDllName);
-					strDllVersion = assembly.GetName().Version.ToString();
+					strDllVersion = FileVersionInfo.GetVersionInfo(Path.Combine(Environment.SystemDirectory, strDllName)).FileVersion;
 					if (strDllVersion != null)
 						bFound = true;
 				}

@@ -93,15 +93,17 @@ namespace Telranix.AddressBook.DataLayer.DataObject
             {
                 using (DbTransaction trans = conn.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
+                    bool committed = false;
                     try
                     {
                         DbCommand cmd = DbCommandFactory.UpdateByID(conn, ContactTableSchema.TableName, GetFieldValueList(contact), new KeyValuePair<string, int>(ContactTableSchema.ContactIDField.Name, contact.ContactID));
                         cmd.ExecuteNonQuery();
 
                         // The event is raised only after the commit. An exception from a listener
-                        // still ends in the catch block, which rolls back and wraps the error in
-                        // UpdateRecordException.
+                        // still ends in the catch block, which skips the rollback of the committed
+                        // row and wraps the error in UpdateRecordException.
                         trans.Commit();
+                        committed = true;
                         if (UpdateContactEvent != null)
                         {
                             UpdateContactEvent(contact);
@@ -110,7 +112,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                     catch (Exception ex)
                     {
                         CSReportError.ReportError(ex.Message);
-                        trans.Rollback();
+                        if (!committed) trans.Rollback();
                         // The original exception is kept as the inner exception of
                         // UpdateRecordException.
                         throw new UpdateRecordException("", ex);
@@ -173,17 +175,8 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                             cmd.ExecuteNonQuery();
                            
                             // The ID is set on the object before the commit. If a later row fails,
-                            // the catch block resets every contact to -1, including the ones
-                            // already notified.
+                            // the catch block resets every contact to -1.
                             contact.ContactID = contactID;
-
-                            // Listeners hear about each contact while the transaction is still
-                            // open. After a rollback they may have seen contacts that were never
-                            // stored.
-                            if (null != InsertContactEvent)
-                            {
-                                InsertContactEvent(contact);
-                            }
 
                             if (null != progress)
                             {
@@ -215,6 +208,12 @@ namespace Telranix.AddressBook.DataLayer.DataObject
 
                         throw;
                     }
+                    // Listeners hear of the contacts only once they are all stored.
+                    if (null != InsertContactEvent)
+                    {
+                        foreach (Contact contact in contacts)
+                            InsertContactEvent(contact);
+                    }
                 }
             }
         }
@@ -229,6 +228,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
             {
                 using (DbTransaction trans = conn.BeginTransaction(IsolationLevel.ReadCommitted))
                 {
+                    bool committed = false;
                     try
                     {
                         int contactID = SqlCommandHelper.GetNewID(conn, ContactTableSchema.TableName, ContactTableSchema.ContactIDField.Name);                        
@@ -238,9 +238,10 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                         cmd.ExecuteNonQuery();
                         
                         // The commit comes before the event, so listeners only see contacts that
-                        // were stored. If a listener throws, the catch block calls Rollback on a
-                        // transaction that has already been committed.
+                        // were stored. If a listener throws, the catch block leaves the committed
+                        // row and rethrows the listener's error.
                         trans.Commit();
+                        committed = true;
                         // The ID is assigned only after the commit succeeds. If the insert fails,
                         // the contact keeps the ID it had before.
                         contact.ContactID = contactID;
@@ -253,7 +254,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                     catch (Exception ex)
                     {
                         CSReportError.ReportError(ex.Message);
-                        trans.Rollback();
+                        if (!committed) trans.Rollback();
                         throw;                        
                     }
                 }
@@ -270,6 +271,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                 // Delete uses Serializable isolation, while insert and update use ReadCommitted.
                 using (DbTransaction trans = conn.BeginTransaction(IsolationLevel.Serializable))
                 {
+                    bool committed = false;
                     try
                     {
                         DbCommand cmd = DbCommandFactory.DeleteByID(conn,
@@ -279,6 +281,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                         cmd.ExecuteNonQuery();
                         // Listeners are told only after the row has been removed and committed.
                         trans.Commit();
+                        committed = true;
                         if (DeleteContactEvent != null)
                         {
                             DeleteContactEvent(contact);
@@ -287,7 +290,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                     catch (Exception ex)
                     {
                         CSReportError.ReportError(ex.Message);
-                        trans.Rollback();
+                        if (!committed) trans.Rollback();
                         throw new DeleteRecordException("", ex);
                     }
                 }
