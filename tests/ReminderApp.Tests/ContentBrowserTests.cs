@@ -70,11 +70,14 @@ namespace ReminderApp.Tests
             foreach (Operation op in ops)
                 processor.EnqueueOperation(op);
             ops[3].Status = Operation.OperationStatus.Aborted;
+            Operation failing = new Operation(o => { throw new IOException(); }, null, 2);
+            processor.EnqueueOperation(failing);
             gate.Set();
             processor.Terminate();
             Assert.Equal(new[] { 5, 3, 1 }, ran);
             Assert.Equal(Operation.OperationStatus.Completed, ops[0].Status);
             Assert.Equal(Operation.OperationStatus.Aborted, ops[3].Status);
+            Assert.Equal(Operation.OperationStatus.Aborted, failing.Status);
 
             Operation late = new Operation(o => ran.Add(9), null, 9);
             processor.EnqueueOperation(late);

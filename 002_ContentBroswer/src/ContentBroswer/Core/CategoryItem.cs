@@ -231,8 +231,9 @@ namespace ContentBroswer.Core
                 ObservableCollection<CategoryItem> temp = BuildCategoryChildrenOverride();
                 if(temp != null)
                 {
-                    Interlocked.Exchange(ref this.categoryChildren, temp);
-                    RaisePropertyChanged("CategoryChildren");
+                    // A Path change during the build has cleared the field, so the old path's result is dropped.
+                    if (Interlocked.CompareExchange(ref this.categoryChildren, temp, dummyCategories) == dummyCategories)
+                        RaisePropertyChanged("CategoryChildren");
                 }
 
 
@@ -248,8 +249,9 @@ namespace ContentBroswer.Core
                 ObservableCollection<ContentItem> temp = BuildContentChildrenOverride();
                 if (temp != null)
                 {
-                    Interlocked.Exchange(ref this.contentChildren, temp);
-                    RaisePropertyChanged("ContentChildren");
+                    // A Path change during the build has cleared the field, so the old path's result is dropped.
+                    if (Interlocked.CompareExchange(ref this.contentChildren, temp, dummyContents) == dummyContents)
+                        RaisePropertyChanged("ContentChildren");
                 }
             }   
         }
@@ -271,8 +273,9 @@ namespace ContentBroswer.Core
                     }
                 }
 
-                Interlocked.Exchange(ref this.allContents, temp);
-                RaisePropertyChanged("AllContents");
+                // A Path change during the build has cleared the field, so the old path's result is dropped.
+                if (Interlocked.CompareExchange(ref this.allContents, temp, dummyContents) == dummyContents)
+                    RaisePropertyChanged("AllContents");
             }
         }
 
@@ -297,8 +300,9 @@ namespace ContentBroswer.Core
                 }
 
                 
-                Interlocked.Exchange(ref this.searchResult, temp);
-                RaisePropertyChanged("SearchResult");
+                // A Path change during the build has cleared the field, so the old path's result is dropped.
+                if (Interlocked.CompareExchange(ref this.searchResult, temp, dummyContents) == dummyContents)
+                    RaisePropertyChanged("SearchResult");
             }
 
         }

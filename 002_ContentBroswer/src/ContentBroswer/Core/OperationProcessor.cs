@@ -188,10 +188,17 @@ namespace ContentBroswer.Core
                     if (op.Status == Operation.OperationStatus.Pending)
                     {
                         op.Status = Operation.OperationStatus.InProgress;
-                        // Exceptions from the delegate are not caught here. The delegate must
-                        // handle its own.
-                        op.Run();
-                        op.Status = Operation.OperationStatus.Completed;
+                        // A delegate that throws marks its operation aborted, and the thread goes
+                        // on with the next one.
+                        try
+                        {
+                            op.Run();
+                            op.Status = Operation.OperationStatus.Completed;
+                        }
+                        catch (Exception)
+                        {
+                            op.Status = Operation.OperationStatus.Aborted;
+                        }
                     }
 
                     op = DequeueOperation(); ;
