@@ -101,8 +101,8 @@ namespace Telranix.ContentBrowser.Extension.LibraryItems
                         // index 0.
                         return this.dictImageSource.ContainsKey(this.lastThumbnailSizeIndex) ? this.dictImageSource[this.lastThumbnailSizeIndex] : null;
                     }
+                    return dictImageSource[thumbnailSizeIndex];
                 }
-                return dictImageSource[thumbnailSizeIndex];
             }
         }
 
@@ -172,13 +172,20 @@ namespace Telranix.ContentBrowser.Extension.LibraryItems
 
         /// <summary>
         /// Runs on a pool thread. EndInvoke rethrows any exception from the loader and releases the
-        /// async call.
+        /// async call; a failed load is dropped with no change raised.
         /// </summary>
         void LoadThumbnail_AsyncCompleted(IAsyncResult ar)
         {
             AsyncResult result = (AsyncResult)ar;
             LoadThumbnailDelegate caller = (LoadThumbnailDelegate)result.AsyncDelegate;
-            caller.EndInvoke(ar);
+            try
+            {
+                caller.EndInvoke(ar);
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             RaisePropertyChanged("Thumbnail");
 
@@ -209,7 +216,8 @@ namespace Telranix.ContentBrowser.Extension.LibraryItems
             {
                 try
                 {
-                    dictImageSource.Clear(); // clear to allow reload
+                    lock (dictImageSource)
+                        dictImageSource.Clear(); // clear to allow reload
                 }
                 finally
                 {
@@ -224,8 +232,8 @@ namespace Telranix.ContentBrowser.Extension.LibraryItems
             updateEvent.WaitOne();
             try
             {
-                // This clear is not inside the cache lock, unlike the other writers.
-                dictImageSource.Clear(); // clear to allow reload
+                lock (dictImageSource)
+                    dictImageSource.Clear(); // clear to allow reload
             }
             finally
             {

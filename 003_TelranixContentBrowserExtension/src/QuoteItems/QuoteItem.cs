@@ -26,7 +26,7 @@ namespace Telranix.ContentBrowser.Extension.QuoteItems
                     strContent = strContent.Replace("\\010", "\n");
 
                     // A single trailing NUL from the archive payload is dropped.
-                    if (strContent.EndsWith("\0"))
+                    if (strContent.EndsWith("\0", StringComparison.Ordinal))
                     {
                         strContent = strContent.Substring(0, strContent.Length - 1);
                     }

@@ -98,9 +98,9 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                     br.Read(header, 0, nFirstPartLength);
                     br.Read(searchIndex, 0, nSecondPartLength);
                     string strPath = Encoding.UTF8.GetString(header, 0, nFirstPartLength);
-                    // A repeated path throws on Add and ends the read; records already added stay
-                    // in the dictionary.
-                    searchIndexDict.Add(strPath, searchIndex);
+                    // A repeated path keeps its first record, and the read goes on.
+                    if (!searchIndexDict.ContainsKey(strPath))
+                        searchIndexDict.Add(strPath, searchIndex);
 
                     // The cursor advances only by the declared lengths, so the loop relies on each
                     // record's lengths matching its bytes.
@@ -189,7 +189,10 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                         {
                             if (searchIndexDict.Count == 0)
                             {
-                                LoadIndexFileToMemory(searchIndexDict); 
+                                // Filled aside and published whole, so no reader sees it mid-fill.
+                                Dictionary<string, byte[]> loaded = new Dictionary<string, byte[]>();
+                                LoadIndexFileToMemory(loaded);
+                                searchIndexDict = loaded;
                             }
                         }
                     }
@@ -424,6 +427,7 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                                     TemplateCategoryItem item = new TemplateCategoryItem();
                                     item.Parent = this;
                                     item.Path = subDir.FullName;
+                                    item.IsESDVersion = IsESDVersion;
                                     item.Icon = LoadIcon(subDir.FullName, FallbackIcon);
 
                                     if (HasTwoCharPrefix)
@@ -480,12 +484,15 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                                 {
                                     if (xDoc == null)
                                     {
-                                        xDoc = new XmlDocument();
+                                        // Published only once loaded, so other threads never see
+                                        // an empty document and a failed load is tried again.
+                                        XmlDocument doc = new XmlDocument();
                                         using (XmlTextReader xmlReader = new XmlTextReader(originalPath))
                                         {
                                             xmlReader.WhitespaceHandling = WhitespaceHandling.None;
-                                            xDoc.Load(xmlReader);
+                                            doc.Load(xmlReader);
                                         }
+                                        xDoc = doc;
                                     }
                                 }
                             }

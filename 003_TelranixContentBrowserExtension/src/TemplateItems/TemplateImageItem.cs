@@ -199,8 +199,15 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             System.Runtime.Remoting.Messaging.AsyncResult at = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
             LoadThumbnailDelegate ltd = (LoadThumbnailDelegate)at.AsyncDelegate;
             // EndInvoke completes the BeginInvoke call and rethrows any exception from
-            // LoadThumbnail_Async here.
-            ltd.EndInvoke(ar);
+            // LoadThumbnail_Async here; a failed load is dropped with no change raised.
+            try
+            {
+                ltd.EndInvoke(ar);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             this.RaisePropertyChanged("Thumbnail");
             if (this.IsESDVersion)
             {
@@ -232,8 +239,8 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             {
                 try
                 {
-                    // This Clear runs without taking the cache lock.
-                    this.dictImageSource.Clear();
+                    lock (this.dictImageSource)
+                        this.dictImageSource.Clear();
                 }
                 finally
                 {
@@ -251,7 +258,8 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             updateEvent.WaitOne();
             try
             {
-                this.dictImageSource.Clear();
+                lock (this.dictImageSource)
+                    this.dictImageSource.Clear();
             }
             finally
             {
@@ -269,9 +277,9 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             byte[] _data = _esdImg.DownloadThumbnailData(this.LAXPath, this.LAXIndex, this.thumbnailSizeIndex);
             if (_data != null && _data.Length > 0)
             {
-                this.dictImageSource.Clear();
                 lock (this.dictImageSource)
                 {
+                    this.dictImageSource.Clear();
                     this.dictImageSource[this.thumbnailSizeIndex] = ContentItem.GetBitmapFromBytes(_data) as ImageSource;
                 }
                 this.IsThumbnailReady = true;
