@@ -68,11 +68,14 @@ namespace Telranix.MediaExpert.Interop
         /// <summary>
         /// Blocks until the action has run on the dispatcher thread. The caller holds the lock on a
         /// while queueing, and Wait releases it, so the pulse cannot arrive before the wait.
-        /// Calling this from the dispatcher thread itself would deadlock.
+        /// Once the dispatcher is disposed, an action that it has not run throws
+        /// ObjectDisposedException. Calling this from the dispatcher thread itself would deadlock.
         /// </summary>
         public void Invoke(Action action)
         {
             Exception exception = null;
+            bool done = false;
+            Thread thread = _thread;
             Action a = null;
             a = () =>
             {
@@ -86,13 +89,24 @@ namespace Telranix.MediaExpert.Interop
                 }
                 lock (a)
                 {
+                    done = true;
                     Monitor.Pulse(a);
                 }
             };
             lock (a)
             {
+                if (thread == null)
+                {
+                    throw new ObjectDisposedException(GetType().Name);
+                }
                 BeginInvoke(a);
-                Monitor.Wait(a);
+                while (!done)
+                {
+                    if (!Monitor.Wait(a, 1000) && !done && !thread.IsAlive)
+                    {
+                        throw new ObjectDisposedException(GetType().Name);
+                    }
+                }
             }
             if (exception != null)
             {
@@ -144,13 +158,19 @@ namespace Telranix.MediaExpert.Interop
                 {
                     foreach (Action action in list)
                     {
-                        // Actions left after disposal are dropped. Any Invoke callers waiting on
-                        // them are never woken.
+                        // Actions left after disposal are dropped; Invoke callers waiting on them
+                        // see the thread end. A failing action is dropped and the thread goes on.
                         if (_isDisposed)
                         {
                             return;
                         }
-                        action();
+                        try
+                        {
+                            action();
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                     list.Clear();
                 }

@@ -56,8 +56,10 @@ namespace Telranix.MediaExpert.Interop
                         return;
                     }
                 }
-                // Clearing both clients makes EnsureStart build fresh channels, since a faulted
-                // WCF channel cannot be reused.
+                // Aborting and clearing both clients makes EnsureStart build fresh channels, since
+                // a faulted WCF channel cannot be reused.
+                if (_client != null) _client.Abort();
+                if (_streamClient != null) _streamClient.Abort();
                 _client = null;
                 _streamClient = null;
                 EnsureStart(startPhotoExplosion);
@@ -156,6 +158,8 @@ namespace Telranix.MediaExpert.Interop
                 {
                 }
             }
+            if (TrayServiceClient._client != null) TrayServiceClient._client.Abort();
+            if (_streamClient != null) _streamClient.Abort();
             TrayServiceClient._client = null;
             try
             {

@@ -34,8 +34,12 @@ namespace ReminderApp.Tests
             InvalidOperationException thrown = Assert.Throws<InvalidOperationException>(
                 () => dispatcher.Invoke(() => { throw new InvalidOperationException("in action"); }));
             Assert.Equal("in action", thrown.Message);
+            dispatcher.BeginInvoke(() => { throw new IOException(); });
+            dispatcher.Invoke(() => order.Add(5));
+            Assert.Equal(6, order.Count);
 
             dispatcher.Dispose();
+            Assert.Throws<ObjectDisposedException>(() => dispatcher.Invoke(() => order.Add(6)));
             bool ranAfterDispose = false;
             dispatcher.BeginInvoke(() => ranAfterDispose = true);
             Thread.Sleep(200);
