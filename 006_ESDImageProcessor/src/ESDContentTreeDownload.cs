@@ -56,7 +56,8 @@ namespace ESDImageProcessor
 
             byte[] onlineHash = GetOnlineHash(onLinePath);
 
-            return Enumerable.SequenceEqual(localHash, onlineHash);
+            // A missing local file or a failed service call gives no hash, which never matches.
+            return localHash != null && onlineHash != null && Enumerable.SequenceEqual(localHash, onlineHash);
         }
 
        

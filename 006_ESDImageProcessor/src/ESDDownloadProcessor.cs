@@ -301,8 +301,9 @@ namespace ESDImageProcessor
                         if (bFlag)
                         {
                             Uri uri = new Uri(ESDImgProcessor.pWebserviceURL);
-                            Ping ping = new Ping();
-                            PingReply pingReply = ping.Send(uri.Host);
+                            PingReply pingReply;
+                            using (Ping ping = new Ping())
+                                pingReply = ping.Send(uri.Host);
 
                             if (pingReply.Status != IPStatus.Success)
                             {
@@ -612,6 +613,9 @@ namespace ESDImageProcessor
                 if (outfile != null)
                 {
                     outfile.Close();
+                    // A partly written image is removed, so the next existence check downloads it again.
+                    if (!ret)
+                        File.Delete(targetImgFile);
                 }
             }
             return ret;
@@ -645,6 +649,8 @@ namespace ESDImageProcessor
                     if (file != null)
                     {
                         file.Close();
+                        if (!ret)
+                            File.Delete(targetImgFile);
                     }
                 }
             }

@@ -197,6 +197,11 @@ namespace ReminderApp.Tests
             Assert.True(ESDContentTreeDownload.UpdateFileFromOnline(content));
             Assert.Equal("<layout>new</layout>", File.ReadAllText(content));
             Assert.False(ESDContentTreeDownload.UpdateFileFromOnline(content));
+            Assert.False(ESDContentTreeDownload.CompareFileHash(user + "\\Layouts", "Missing.xml"));
+
+            // data that does not inflate leaves no partial image behind
+            Assert.False(new ESDDownloadProcessor().UnCompressData(user + "\\Graphics\\Bad.png", new byte[] { 1, 2, 3, 4 }));
+            Assert.False(File.Exists(user + "\\Graphics\\Bad.png"));
 
             // the bridge fetches a library image's graphic and points its location at the library
             AEXLAXLocation tulip = new AEXLAXLocation { Path = app + "\\Graphics\\Flowers\\Tulip.png", Index = 2 };
