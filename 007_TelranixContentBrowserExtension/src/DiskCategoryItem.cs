@@ -38,6 +38,12 @@ namespace Telranix.ContentBrowser.Extension
         private List<se_SearchIndex<se_SearchItemIntId>> _searchIndexList = new List<se_SearchIndex<se_SearchItemIntId>>();
 
         /// <summary>
+        /// The source file of each index loaded without ESD, whose items are numbered from 1 per
+        /// source: this category's Path or a pack path, the same as its items' ContentPath.
+        /// </summary>
+        private Dictionary<se_SearchIndex<se_SearchItemIntId>, string> _searchIndexSources = new Dictionary<se_SearchIndex<se_SearchItemIntId>, string>();
+
+        /// <summary>
         /// Static, so shared by every node: key is a lowercased path relative to basepath with a
         /// ".lax" or ".aex" extension, value is the serialized index bytes later passed to
         /// LoadBinary.
@@ -55,6 +61,12 @@ namespace Telranix.ContentBrowser.Extension
         /// packs whose ContentTree_index.dat was found.
         /// </summary>
         private static Dictionary<string, Dictionary<string, byte[]>> cardPackSearchIndexDictList = new Dictionary<string, Dictionary<string, byte[]>>();
+
+        /// <summary>
+        /// Taken while indexes are loaded, by a search or by AsyncLoadSearchIndex on a pool thread,
+        /// as both fill the static dictionaries and the nodes' index lists.
+        /// </summary>
+        private static readonly object searchIndexLock = new object();
 
         public bool IsESDVersion { get; set; }
 
@@ -114,6 +126,7 @@ namespace Telranix.ContentBrowser.Extension
         {
             // Runs only while this node has no loaded index, so calling it again after a load does
             // nothing for this node.
+            lock (searchIndexLock)
             if (_searchIndexList.Count == 0)
             {
 
@@ -146,7 +159,7 @@ namespace Telranix.ContentBrowser.Extension
                                     Dictionary<string, byte[]> tempDict = new Dictionary<string, byte[]>();
                                     LoadIndexFileToMemory(tempDict, indexcardpackpath);
 
-                                    cardPackSearchIndexDictList.Add(kro.Key, tempDict);
+                                    cardPackSearchIndexDictList[kro.Key] = tempDict;
                                 }
                             }
                         }
@@ -179,7 +192,7 @@ namespace Telranix.ContentBrowser.Extension
                             {
                                 // Each pack with an entry under the same relative key adds one
                                 // more index to this node.
-                                if (cardPackSearchIndexDictList[kro.Key].Count > 0 && cardPackSearchIndexDictList[kro.Key].ContainsKey(indexrelativepath))
+                                if (cardPackSearchIndexDictList.ContainsKey(kro.Key) && cardPackSearchIndexDictList[kro.Key].Count > 0 && cardPackSearchIndexDictList[kro.Key].ContainsKey(indexrelativepath))
                                 {
                                     se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                                     searchIndex.LoadBinary(cardPackSearchIndexDictList[kro.Key][indexrelativepath]);
@@ -211,6 +224,7 @@ namespace Telranix.ContentBrowser.Extension
                         se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                         searchIndex.Load(indexPath);
                         _searchIndexList.Add(searchIndex);
+                        _searchIndexSources[searchIndex] = Path;
                     }
                     // Pack content of this category adds one index per pack XML path that exists,
                     // located by the same naming rule.
@@ -227,6 +241,7 @@ namespace Telranix.ContentBrowser.Extension
                                 se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                                 searchIndex.Load(indexPath);
                                 _searchIndexList.Add(searchIndex);
+                                _searchIndexSources[searchIndex] = cppath;
                             }
                         }
                     }
@@ -294,6 +309,7 @@ namespace Telranix.ContentBrowser.Extension
                     {
                         // Loads indexes on first search if AsyncLoadSearchIndex has not filled
                         // this node yet, using the same lookups as LoadSearchIndex.
+                        lock (searchIndexLock)
                         if (_searchIndexList.Count == 0)//如果索引文件没有在内存列表里
                         {
                             if (IsESDVersion)
@@ -320,7 +336,7 @@ namespace Telranix.ContentBrowser.Extension
                                             Dictionary<string, byte[]> tempDict = new Dictionary<string, byte[]>();
                                             LoadIndexFileToMemory(tempDict, indexcardpackpath);
 
-                                            cardPackSearchIndexDictList.Add(kro.Key, tempDict);
+                                            cardPackSearchIndexDictList[kro.Key] = tempDict;
                                         }
                                     }
                                 }
@@ -344,7 +360,7 @@ namespace Telranix.ContentBrowser.Extension
                                 {
                                     foreach (KeyValuePair<string, string> kro in cardPackDict)
                                     {
-                                        if (cardPackSearchIndexDictList[kro.Key].Count > 0 && cardPackSearchIndexDictList[kro.Key].ContainsKey(indexrelativepath))
+                                        if (cardPackSearchIndexDictList.ContainsKey(kro.Key) && cardPackSearchIndexDictList[kro.Key].Count > 0 && cardPackSearchIndexDictList[kro.Key].ContainsKey(indexrelativepath))
                                         {
                                             se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                                             searchIndex.LoadBinary(cardPackSearchIndexDictList[kro.Key][indexrelativepath]);
@@ -364,6 +380,7 @@ namespace Telranix.ContentBrowser.Extension
                                 se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                                 searchIndex.Load(indexPath);
                                 _searchIndexList.Add(searchIndex);
+                                _searchIndexSources[searchIndex] = Path;
 
                                 if (cardPackPathList != null)
                                 {
@@ -378,6 +395,7 @@ namespace Telranix.ContentBrowser.Extension
                                             searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                                             searchIndex.Load(indexPath);
                                             _searchIndexList.Add(searchIndex);
+                                            _searchIndexSources[searchIndex] = cppath;
                                         }
                                     }
                                 }
@@ -393,14 +411,20 @@ namespace Telranix.ContentBrowser.Extension
 
                             // Index ids are offset from list positions by GetSearchIndexBase: with
                             // base 1, id 3 selects ContentChildren[2]; ids that fall outside the
-                            // list are skipped by the catch below.
+                            // list are skipped by the catch below. An index with a known source
+                            // selects that source's item numbered id - base + 1 instead, as each
+                            // source numbers its own items.
                             int indexBase = GetSearchIndexBase();
+                            string source;
+                            _searchIndexSources.TryGetValue(si, out source);
                             foreach (se_SearchItemIntId item in items)
                             {
                                 try
                                 {
-                                    ContentItem ci = ContentChildren[item.Id - indexBase];
-                                    results.Add(ci);
+                                    ContentItem ci = source == null ? ContentChildren[item.Id - indexBase]
+                                        : ContentChildren.FirstOrDefault(c => ((DiskContentItem)c).ContentPath == source && ((DiskContentItem)c).ContentIndex == item.Id - indexBase + 1);
+                                    if (ci != null)
+                                        results.Add(ci);
                                 }
                                 catch (ArgumentOutOfRangeException)
                                 {
@@ -494,13 +518,19 @@ namespace Telranix.ContentBrowser.Extension
         }
         /// <summary>
         /// EndInvoke completes the asynchronous call and rethrows here any exception thrown by
-        /// LoadSearchIndex.
+        /// LoadSearchIndex, which is dropped so the pool thread does not end the process.
         /// </summary>
         private void AsynLoadSearchIndexThread_Completed(IAsyncResult iar)
         {
             AsyncResult asyncResult = iar as AsyncResult;
             AsynLoadSearchIndexDelegate firstDelegate = asyncResult.AsyncDelegate as AsynLoadSearchIndexDelegate;
-            firstDelegate.EndInvoke(iar);
+            try
+            {
+                firstDelegate.EndInvoke(iar);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
@@ -881,41 +911,21 @@ namespace Telranix.ContentBrowser.Extension
         }
 
         /// <summary>
-        /// Leaf nodes look up their own Path; nodes with content do not recurse, so only leaves are
-        /// checked.
+        /// Leaf nodes look up their items' own paths; nodes with content do not recurse, so only
+        /// leaves are checked.
         /// </summary>
         private void MarkFavoriteFlag(Dictionary<string, List<int>> favorateMap)
         {
             if (ContentChildren.Count > 0)
             {
-                if (favorateMap.ContainsKey(this.Path))
+                // BuildFavoriteXmlNode saves each item under its ContentPath, a pack's items under
+                // the pack path, with its ContentIndex, so an item is marked when the indices
+                // saved under its own path hold its ContentIndex.
+                foreach (DiskContentItem item in ContentChildren)
                 {
-                    List<int> favorates = favorateMap[this.Path];
-                    try
+                    if (favorateMap.ContainsKey(item.ContentPath) && favorateMap[item.ContentPath].Contains(item.ContentIndex))
                     {
-                        // Saved indices are 1-based except in ESD "layouts" trees, where they are
-                        // used as-is: index 3 selects ContentChildren[2] or ContentChildren[3]. An
-                        // out-of-range index ends marking for this category through the catch
-                        // below.
-                        foreach (int index in favorates)
-                        {
-                            if (!IsESDVersion)
-                            {
-                                (ContentChildren[index - 1] as DiskContentItem).IsFavorite = true;
-                            }
-                            else if (basepath.ToLower().Contains("layouts"))
-                            {
-                                (ContentChildren[index] as DiskContentItem).IsFavorite = true;
-                            }
-                            else
-                            {
-                                (ContentChildren[index - 1] as DiskContentItem).IsFavorite = true;
-                            }
-                        }
-                    }
-                    catch
-                    {
-
+                        item.IsFavorite = true;
                     }
                 }
             }
@@ -989,8 +999,8 @@ namespace Telranix.ContentBrowser.Extension
                     {
                         writer.WriteStartElement("favorite");
                         writer.WriteAttributeString("path", item.ContentPath);
-                        // Writes ContentIndex as-is; MarkFavoriteFlag applies the same offset rule
-                        // when the file is read back.
+                        // Writes ContentIndex as-is; MarkFavoriteFlag marks the item with the same
+                        // ContentPath and ContentIndex when the file is read back.
                         writer.WriteAttributeString("index", item.ContentIndex.ToString());
                         writer.WriteEndElement();
                     }

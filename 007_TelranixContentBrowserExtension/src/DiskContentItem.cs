@@ -308,6 +308,8 @@ namespace Telranix.ContentBrowser.Extension
                 }
                 catch (Exception)
                 {
+                    // Bytes that do not decode give no image, as null input does.
+                    ret = null;
                 }
             }
 
