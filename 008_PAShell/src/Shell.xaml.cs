@@ -115,10 +115,13 @@ namespace PAShell
 
         public void UpdateToolbar()
         {
-            if (ActiveView == null && layerPopupControl != null)
+            if (ActiveView == null)
             {
-                layerPopupControl.VisualStatus = System.Windows.Visibility.Collapsed;
-                layerPopupControl.Visibility = System.Windows.Visibility.Collapsed;
+                if (layerPopupControl != null)
+                {
+                    layerPopupControl.VisualStatus = System.Windows.Visibility.Collapsed;
+                    layerPopupControl.Visibility = System.Windows.Visibility.Collapsed;
+                }
                 return;
             }
 

@@ -16,12 +16,18 @@ namespace PAShell.CommonWindow
         {
             InitializeComponent();
             // The window is its own DataContext, so the label's {Binding Message} reads the
-            // Message property below.
+            // Message property below, a dependency property that updates it when set later.
             DataContext = this;
             buttonOk.Focus();
         }
 
-        public string Message { get; set; }
+        public static readonly DependencyProperty MessageProperty = DependencyProperty.Register("Message", typeof(string), typeof(ReminderWindow));
+
+        public string Message
+        {
+            get { return (string)GetValue(MessageProperty); }
+            set { SetValue(MessageProperty, value); }
+        }
 
         public bool ShowReminder
         {
@@ -32,7 +38,7 @@ namespace PAShell.CommonWindow
             }
             set 
             {
-                _chk.IsChecked = value;
+                _chk.IsChecked = !value;
             }
         }
 

@@ -189,6 +189,7 @@ namespace PAShell.Feature.Share
             }
 
             Owner.Focus();
+            _timer.Stop();
             Close();
         }
     }

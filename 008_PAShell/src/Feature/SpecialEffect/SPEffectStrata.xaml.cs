@@ -161,7 +161,8 @@ namespace PAShell.Feature.SpecialEffect
             // after any single change.
             PreviewView.CustomizeSpecialEffectController.ApplyCustomSpecialEffectStrata(strataType, strata, letterStyle, directionStyle);
 
-            SpecialEffectChanged();
+            if (SpecialEffectChanged != null)
+                SpecialEffectChanged();
         }
 
         public void SetSpecialEffect(MonetData.ObjectProperty.PropertyStruct.CustomSpecialEffect sepcialEffect)

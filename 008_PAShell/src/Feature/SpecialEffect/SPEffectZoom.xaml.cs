@@ -145,7 +145,8 @@ namespace PAShell.Feature.SpecialEffect
             // control at once, not only the one that moved.
             PreviewView.CustomizeSpecialEffectController.ApplyCustomSpecialEffectZoom(zoomType, zoomSegment, zoomDirection, zoomDepth);
 
-            SpecialEffectChanged();
+            if (SpecialEffectChanged != null)
+                SpecialEffectChanged();
         }
 
         public void SetSpecialEffect(MonetData.ObjectProperty.PropertyStruct.CustomSpecialEffect sepcialEffect)
