@@ -146,8 +146,8 @@ namespace Welridex.SearchEngine
                 return null;
 
             // Parse the string to find all the pharses and Replace all the whitespaces between phrases quotation marks `'` character
-            string localSearchExpression = searchExpression.Trim();
             searchExpression = searchExpression.ToUpper();
+            string localSearchExpression = searchExpression.Trim();
 
             // replace occurance of 'OR' with '[[OR]]' inside a phrase
             string[] phraseInQuote = localSearchExpression.Split(new string[] { "' '" }, StringSplitOptions.None);
@@ -500,7 +500,8 @@ namespace Welridex.SearchEngine
                     // test if we've passed all words that start with the keyword?
                     if (!keyDummy.Keyword.StartsWith(strKeyword))
                         break;
-                    keywords.Add(keyDummy,keyDummy);
+                    // A keyword that an earlier term already matched is kept once.
+                    keywords[keyDummy] = keyDummy;
                     ++index; // move on to the next index in the array
                 }
             }

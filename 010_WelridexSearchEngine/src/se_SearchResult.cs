@@ -225,8 +225,8 @@ namespace Welridex.SearchEngine
         // The union is identical except, we or not and, and we want all keywords 
         public static se_SearchResult<T_ID> Union(se_SearchResult<T_ID> setA, se_SearchResult<T_ID> setB)
         {
-            // Starts with all of setA's items. The outer dictionary is new, but each item's
-            // keyword map is the same object as in setA, not a copy.
+            // Starts with all of setA's items. The outer dictionary is new, and an item's keyword
+            // map shared with setA is copied before setB's keywords are added to it.
             se_SearchResult<T_ID> union = new se_SearchResult<T_ID>();
 
             // take first set as a solitary set
@@ -247,6 +247,7 @@ namespace Welridex.SearchEngine
                     }
                     else
                     {
+                        union.m_Items[itemSource.Key] = new Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>(union.m_Items[itemSource.Key]);
                         // copy over any keywords that don't already exist
                         foreach (KeyValuePair<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>> keywordSource in itemSource.Value)
                         {

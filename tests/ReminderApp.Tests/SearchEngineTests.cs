@@ -43,6 +43,20 @@ namespace ReminderApp.Tests
             Assert.Equal(new[] { 1 }, Ids(index.QueryItemsBySearchExpression("big red OR blue dog")));
             Assert.Equal(new[] { 1 }, Ids(index.QueryItemsBySearchExpression("\"red dog\" OR \"dog blue\"")));
             Assert.Null(index.QueryItemsBySearchExpression("   "));
+            Assert.Empty(index.QueryItemsBySearchExpression("\"dog or car\""));
+        }
+
+        class KeywordProbe : se_SearchIndex<se_SearchItemIntId>
+        {
+            public int KeywordCount(params string[] terms) { return FindKeywords(terms).Count; }
+        }
+
+        [Fact]
+        public void TermsSharingAKeywordFindItOnce()
+        {
+            KeywordProbe index = new KeywordProbe();
+            index.Add(new se_SearchItemIntId(1), new[] { "cart" });
+            Assert.Equal(1, index.KeywordCount("car", "cart"));
         }
 
         [Fact]
