@@ -88,10 +88,13 @@ namespace BrowserUtil
         private void DownloadThreadProc(object state)
         {
             ThreadProcParameter param = state as ThreadProcParameter;
-            // Returning here skips the finally block, so the processor stays Allocated and is
-            // never reused.
+            // With nothing to download the processor goes straight back to the pool.
             if (param.Items == null || param.Items.Count == 0 || param.Processor == null)
+            {
+                if (param.Processor != null)
+                    RecycleDownloadProcessor(param.Processor);
                 return;
+            }
             try
             {
                 param.Processor.Process(param.Items);

@@ -29,8 +29,10 @@ namespace BrowserUtil
 
         public static void WriteToFile()
         {
-            // Sorting is done without taking the _logs lock that AddLogRecord uses.
-            IEnumerable<Record> sortedRecords = _logs.OrderBy(item => item.time);
+            // The records are sorted into a list under the _logs lock that AddLogRecord uses.
+            IEnumerable<Record> sortedRecords;
+            lock (_logs)
+                sortedRecords = _logs.OrderBy(item => item.time).ToList();
             StringBuilder sb = new StringBuilder();
             foreach (Record record in sortedRecords)
             {

@@ -112,7 +112,10 @@ namespace BrowserUtil
                     continue;
                 }
 
-                bool failedBefore = _requestedItems.Contains(item);
+                // The pump thread adds to the set, so it is read under its lock.
+                bool failedBefore;
+                lock (_requestedItems)
+                    failedBefore = _requestedItems.Contains(item);
                 // An item is dropped only once it has been requested before and has failed at
                 // least MaxFailedCount (5) times.
                 if (failedBefore && (item.FailedCount >= MaxFailedCount))
@@ -145,7 +148,8 @@ namespace BrowserUtil
                         {
                             // Recorded as requested before queuing so a later failure counts
                             // toward the retry limit.
-                            _requestedItems.Add(item);
+                            lock (_requestedItems)
+                                _requestedItems.Add(item);
                         }
                         _threadPool.QueueDownload(processor, items);
                     }

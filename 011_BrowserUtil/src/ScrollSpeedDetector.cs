@@ -32,7 +32,13 @@ namespace BrowserUtil
         public int ScrollSpeedDetectionInterval
         {
             get { return _scrollSpeedDetectionInterval; }
-            set { _scrollSpeedDetectionInterval = value; }
+            set
+            {
+                _scrollSpeedDetectionInterval = value;
+                // A running timer ticks at the new interval, which the speed math divides by.
+                if (_timer != null)
+                    _timer.Interval = TimeSpan.FromMilliseconds(value);
+            }
         }
 
         public double ScrollSpeedLimit
@@ -64,8 +70,6 @@ namespace BrowserUtil
             ResetScrollState();
             if (_timer == null)
             {
-                // The interval is read only here; a later change to ScrollSpeedDetectionInterval
-                // affects the speed math but not the tick rate.
                 _timer = new DispatcherTimer(TimeSpan.FromMilliseconds(ScrollSpeedDetectionInterval), 
                     DispatcherPriority.Background, OnTimer, Dispatcher.CurrentDispatcher);
             }

@@ -341,9 +341,9 @@ namespace BrowserUtil
                 { // only take care of watching item which is not generated
 
                     UIElementCollection children = vtp.InternalChildren;
-                    // A position with offset counts from the previous realized child, so index +
-                    // offset is where the new child goes among the children.
-                    int index = position.Index + position.Offset;
+                    // A position with offset counts from the previous realized child, so the new
+                    // child goes right after it among the children.
+                    int index = position.Index + 1;
 
                     using (generator.StartAt(position, GeneratorDirection.Forward))
                     {
@@ -413,12 +413,12 @@ namespace BrowserUtil
         }
 
         /// <summary>
-        /// Returns null when no range is cached, otherwise the data indexes from first to last
-        /// visible, both included.
+        /// Returns null when no range is cached (no tile visible, no measure yet or no items),
+        /// otherwise the data indexes from first to last visible, both included.
         /// </summary>
         public int[] GetVisibleDataItems()
         {
-            if (CachedLastVisibleDataItem < CachedFirstVisibleDataItem)
+            if (CachedFirstVisibleDataItem < 0 || CachedLastVisibleDataItem < CachedFirstVisibleDataItem)
             {
                 return null;
             }
@@ -611,7 +611,7 @@ namespace BrowserUtil
             }
         }
 
-        int _cachedFirstVisibleDataItem;
+        int _cachedFirstVisibleDataItem = -1;
         protected int CachedFirstVisibleDataItem
         {
             get
@@ -624,7 +624,7 @@ namespace BrowserUtil
             }
         }
 
-        int _cachedLastVisibleDataItem;
+        int _cachedLastVisibleDataItem = -1;
         protected int CachedLastVisibleDataItem
         {
             get
@@ -763,7 +763,7 @@ namespace BrowserUtil
 
         /// <summary>
         /// Maps the view corners to grid cells to get the first and last visible data indexes, or
-        /// -1 for both when the view misses the extent.
+        /// -1 for both when the view misses the extent or there are no items.
         /// </summary>
         protected void InternalCalcItemRangeFromVisibleArea(Size sizeGiven)
         {
@@ -775,7 +775,7 @@ namespace BrowserUtil
                         viewportHeight);
 
             rctView.Intersect(rctExtent);
-            if (rctView.IsEmpty)
+            if (rctView.IsEmpty || DataItemCount == 0)
             {
                 CachedFirstVisibleDataItem = -1;
                 CachedLastVisibleDataItem = -1;
