@@ -135,10 +135,10 @@ namespace Welridex.SearchEngine
             if (string.IsNullOrEmpty(searchExpression.Trim()))
                 return null;
 
-            string originalExpression = searchExpression.Trim();
-
             // Make all keywords uppercase
             searchExpression = searchExpression.ToUpper();
+
+            string originalExpression = searchExpression.Trim();
 
             // First we split the expression on single quoted parts so OR inside them can be marked as [[OR]]
             string[] sepExpr = Regex.Split(originalExpression, "' '");
@@ -180,7 +180,7 @@ namespace Welridex.SearchEngine
             }
 
             // Split the expression on the OR terms
-            var termSplit = Regex.Split(searchExpression, " OR ");
+            var termSplit = Regex.Split(originalExpression, " OR ");
             List<List<string>> searchPermutations = new List<List<string>>();
             foreach (var possibleTerms in termSplit)
             {
@@ -455,9 +455,9 @@ namespace Welridex.SearchEngine
                         break;
                     }
 
-                    // Dictionary.Add throws if two terms reach the same keyword, for example a
-                    // term and a longer term that starts with it.
-                    foundKeywordEntries.Add(keywordEntry, keywordEntry);
+                    // Two terms can reach the same keyword, for example a term and a longer term
+                    // that starts with it; the keyword is kept once.
+                    foundKeywordEntries[keywordEntry] = keywordEntry;
 
                     ++iPos;
                 }

@@ -230,12 +230,12 @@ namespace Welridex.SearchEngine
         }
 
         /// <summary>
-        /// Hashes the id as stored. Ids that differ only in case are Equal but can hash
-        /// differently, which matters once these ids are dictionary keys.
+        /// Hashes without case, as Equals compares, so ids that differ only in case find the same
+        /// dictionary entry.
         /// </summary>
         public override int GetHashCode()
         {
-            int iHashCode = m_Id.GetHashCode();
+            int iHashCode = StringComparer.CurrentCultureIgnoreCase.GetHashCode(m_Id);
             return iHashCode;
         }
 
@@ -273,12 +273,12 @@ namespace Welridex.SearchEngine
         #region IComparable Members
 
         /// <summary>
-        /// The order comes from subtracting the ids, so ids far apart, such as int.MaxValue and -1,
-        /// can overflow and flip the sign.
+        /// Orders by id value; comparing rather than subtracting keeps ids far apart, such as
+        /// int.MaxValue and -1, from overflowing.
         /// </summary>
         public int CompareTo(se_SearchItemIntId rhs)
         {
-            int diff = m_Id - rhs.m_Id;
+            int diff = m_Id.CompareTo(rhs.m_Id);
             return diff;
         }
 

@@ -209,6 +209,8 @@ namespace Welridex.SearchEngine
                 }
                 else
                 {
+                    // setA's keyword map is copied first, so the union leaves setA unchanged.
+                    resultResult.m_Items[idKeyItemPair.Key] = new Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>(resultResult.m_Items[idKeyItemPair.Key]);
                     foreach (KeyValuePair<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>> keyItemEntryPair in idKeyItemPair.Value)
                     {
                         // For the same keyword, setB's item entry replaces setA's.
