@@ -42,9 +42,12 @@ namespace UserExperience {
                                 Directory.CreateDirectory(Path.GetDirectoryName(_logPath));
                             }
 
-                            // FileMode.Create truncates. Because names repeat by weekday, each
-                            // file keeps only its most recent day, and at most seven files exist.
-                            FileStream fileStream = File.Open(_logPath, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
+                            // A file already written today is appended to, so a restart keeps the
+                            // day's lines; an older one is truncated. Because names repeat by
+                            // weekday, each file keeps only its most recent day, and at most seven
+                            // files exist.
+                            FileMode mode = File.Exists(_logPath) && File.GetLastWriteTime(_logPath).Date == DateTime.Today ? FileMode.Append : FileMode.Create;
+                            FileStream fileStream = File.Open(_logPath, mode, FileAccess.Write, FileShare.Read);
 
                             _aWriter = new StreamWriter(fileStream);
                             // Each line reaches the file immediately, so nothing is lost if the
@@ -55,8 +58,8 @@ namespace UserExperience {
                     }
                 }
 
-                if (_aWriter != null){
-                    lock (_aWriter){ // confirm out output so that text does not intermingle is multi-thread calls
+                lock (_lockObj){ // confirm out output so that text does not intermingle is multi-thread calls, nor meets a day's reopen
+                    if (_aWriter != null){
                         _aWriter.WriteLine(DateTime.Now.ToLongTimeString() + " - " + message);
                     }
                 }

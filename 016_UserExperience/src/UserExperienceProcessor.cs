@@ -164,7 +164,7 @@ namespace UserExperience
                     // to avoid this, we just simply remove some logs files
                     // from the list if there are too many
                     binFileList.Sort();
-                    for (int k = 0; k < binFileList.Count - 15; k++)
+                    for (int k = binFileList.Count - 15; k > 0; k--)
                     {
                         // A failed delete is ignored. The name is still dropped from the list, so
                         // that file is not sent in this pass.
@@ -787,8 +787,10 @@ namespace UserExperience
 
                 // Write logInfo to log file
                 // Notes: Use binary format for faster I/O process
-                logFile = localUserPath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".dat";
-                // FileMode.Create replaces an existing file of the same name.
+                // A name already taken in this second moves on a second, so no file is replaced.
+                DateTime stamp = DateTime.Now;
+                while (File.Exists(logFile = localUserPath + "\\" + stamp.ToString("yyyyMMddHHmmss") + ".dat"))
+                    stamp = stamp.AddSeconds(1);
                 fileOut = new FileStream(logFile, FileMode.Create);
                 binWriter = new BinaryWriter(fileOut);
 

@@ -108,11 +108,18 @@ namespace ReminderApp.Tests
         [Fact]
         public void FileLoggerWritesTodaysLog()
         {
-            FileLogger.WriteLogData("logged line");
             string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UElog",
                                        "TelranixReminderApp_" + DateTime.Today.DayOfWeek + "_Log.txt");
+            // a run earlier today left its lines
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "earlier line\r\n");
+            FileLogger.WriteLogData("logged line");
             using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                Assert.EndsWith(" - logged line", reader.ReadToEnd().TrimEnd());
+            {
+                string text = reader.ReadToEnd();
+                Assert.StartsWith("earlier line", text);
+                Assert.EndsWith(" - logged line", text.TrimEnd());
+            }
         }
     }
 }
