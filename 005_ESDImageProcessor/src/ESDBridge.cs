@@ -186,7 +186,7 @@ namespace ESDImageProcessor
 
                     // Each item adds three entries in a fixed order: path, index, name. Readers of
                     // the collection rely on that grouping of three.
-                    files.Add(loc.Path);
+                    files.Add(aexPath);
                     files.Add(loc.Index.ToString());
                     files.Add(name);
                 }

@@ -208,6 +208,9 @@ namespace ReminderApp.Tests
             new ESDBridge().AexGraphicDownloadLoc(tulip);
             Assert.Equal(Tulip, File.ReadAllBytes(user + "\\\\Graphics\\Flowers\\Tulip.png"));
             Assert.Equal(new[] { app + "\\Graphics\\Flowers.aex", "Tulip" }, new[] { tulip.Path, tulip.Name });
+            System.Collections.Specialized.StringCollection dragged = new System.Collections.Specialized.StringCollection();
+            new ESDBridge().GraphicDragDrop(dragged, new[] { new AEXLAXLocation { Path = app + "\\Graphics\\Flowers\\Tulip.png", Index = 2 } });
+            Assert.Equal(new[] { app + "\\Graphics\\Flowers.aex", "2", "Tulip" }, dragged.Cast<string>());
         }
 
         [Fact]
