@@ -183,10 +183,13 @@ namespace Telranix.ReminderApp
             Microsoft.Win32.RegistryKey lk1 = local.OpenSubKey(REGEDIT_SOFTWARE, false);
             if (lk1 == null) return false;
             Microsoft.Win32.RegistryKey lk2 = lk1.OpenSubKey(REGEDIT_WELRIDEX, false);
+            lk1.Close();
             if (lk2 == null) return false;
             Microsoft.Win32.RegistryKey lk3 = lk2.OpenSubKey(REGEDIT_GREETING_CARD, false);
+            lk2.Close();
             if (lk3 == null) return false;
             object installPath = lk3.GetValue(REGEDIT_INSTALL_PATH);
+            lk3.Close();
             if (installPath == null) return false;
             StringBuilder sb = new StringBuilder(installPath.ToString());
             sb.Append(SOFTWARE_APP_NAME);
@@ -205,7 +208,8 @@ namespace Telranix.ReminderApp
         /// <summary>
         /// UpdateLayout refreshes ActualWidth and ActualHeight for the new text before the window
         /// is positioned. An empty point puts the window at the bottom right of the primary working
-        /// area. Any other point becomes the window's bottom-right corner.
+        /// area. Any other point becomes the window's bottom-right corner. Screen and cursor give
+        /// device pixels, which are scaled to the window's device-independent units.
         /// </summary>
         public void PopBalloonTipWindow(System.Drawing.Point referencePoint)
         {
@@ -216,15 +220,16 @@ namespace Telranix.ReminderApp
             System.Windows.Forms.Screen primaryScreen = System.Windows.Forms.Screen.PrimaryScreen;
             double w = this.ActualWidth;
             double h = this.ActualHeight;
+            System.Windows.DpiScale dpi = System.Windows.Media.VisualTreeHelper.GetDpi(this);
             if (referencePoint.IsEmpty)
             {
-                Left = primaryScreen.WorkingArea.Width - w;
-                Top = primaryScreen.WorkingArea.Bottom - h;
+                Left = primaryScreen.WorkingArea.Right / dpi.DpiScaleX - w;
+                Top = primaryScreen.WorkingArea.Bottom / dpi.DpiScaleY - h;
             }
             else
             {
-                Left = referencePoint.X - w;
-                Top = referencePoint.Y - h;
+                Left = referencePoint.X / dpi.DpiScaleX - w;
+                Top = referencePoint.Y / dpi.DpiScaleY - h;
             }
 
             // animation

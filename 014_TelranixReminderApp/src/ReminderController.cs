@@ -191,9 +191,8 @@ namespace Telranix.ReminderApp
                     EventTypeDisplayStringFromEventTypeString(ReminderEvent.EventType),
                     ReminderEvent.EventDate.Value.Month, ReminderEvent.EventDate.Value.Day);
                 builder.Append(" " + StringTable.Find("ReminderInfo2"));
-                // Minutes is only the minutes part of the interval, for example 1 hour 30 minutes
-                // gives 30.
-                builder.AppendFormat(" " + StringTable.Find("ReminderInfo3"), ReminderEvent.SnoozeInterval.Minutes);
+                // The whole interval in minutes, for example 1 hour 30 minutes gives 90.
+                builder.AppendFormat(" " + StringTable.Find("ReminderInfo3"), (int)ReminderEvent.SnoozeInterval.TotalMinutes);
                 builder.Append(" " + StringTable.Find("ReminderInfo4"));
                 RemindInfo = builder.ToString();
                 win.TaskList.Add(this);
@@ -405,9 +404,11 @@ namespace Telranix.ReminderApp
         /// </summary>
         private ReminderTask FindReminderTaskByGUID(List<ReminderTask> tasks, ReminderTask keyTask)
         {
+            // A task left to end after its run (SuicideOnFinish) has been replaced, so its
+            // replacement with the same GUID is the one found.
             foreach (ReminderTask re in tasks)
             {
-                if (re.ReminderEvent.GUID == keyTask.ReminderEvent.GUID)
+                if (!re.SuicideOnFinish && re.ReminderEvent.GUID == keyTask.ReminderEvent.GUID)
                 {
                     return re;
                 }

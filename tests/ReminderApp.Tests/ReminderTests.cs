@@ -137,6 +137,22 @@ namespace ReminderApp.Tests
             Assert.Equal(new[] { "Ann", "Bob", "Cid" }, scheduled.Select(Name).OrderBy(n => n));
         }
 
+        [Fact]
+        public void EventChangedWhileItsTaskRunsIsReplacedOnce()
+        {
+            TestDb.Open();
+            ITaskProvider provider = new ReminderTaskProvider();
+            ContactDao.Insert(TestDb.NewContact("Ann", Today.AddYears(-30), -1));
+            List<ITask> scheduled = provider.Tasks;
+            List<ITask> running = new List<ITask>(scheduled);
+            ((ReminderTask)running[0]).ReminderEvent.SnoozeInterval = TimeSpan.FromMinutes(1);
+
+            provider.SynchronizeTasks(scheduled, running);
+            provider.SynchronizeTasks(scheduled, running);
+            Assert.Equal(2, scheduled.Count);
+            Assert.True(((ReminderTask)running[0]).SuicideOnFinish);
+        }
+
         static Trigger AdvanceTrigger(DateTime eventDate, int days)
         {
             ReminderEvent reminder = new ReminderEvent("Birthday") { EventDate = eventDate, InAdvanceDays = TimeSpan.FromDays(days) };
