@@ -714,7 +714,7 @@ namespace JalroZo
                     Process p = new Process();
                     p.StartInfo.FileName = updatefile;
                     string directory = Path.GetDirectoryName(updatefile);
-                    p.StartInfo.WorkingDirectory = Path.GetDirectoryName(directory);
+                    p.StartInfo.WorkingDirectory = directory;
                     p.Start();
                     return true;
                 }
