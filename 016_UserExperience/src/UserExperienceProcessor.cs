@@ -964,7 +964,8 @@ namespace UserExperience
 
                 // UserID
                 subStart += 10;
-                byte[] userIDBytes = utf8Coding.GetBytes(userID); // 36 bytes
+                // Before sign-in there is no user ID yet, and its bytes stay zero.
+                byte[] userIDBytes = utf8Coding.GetBytes(userID ?? string.Empty); // 36 bytes
                 Array.Copy(userIDBytes, 0, headerData, subStart, userIDBytes.Length);
 
                 // ProductID
