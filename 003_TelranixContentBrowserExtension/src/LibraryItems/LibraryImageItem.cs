@@ -216,8 +216,7 @@ namespace Telranix.ContentBrowser.Extension.LibraryItems
             {
                 try
                 {
-                    lock (dictImageSource)
-                        dictImageSource.Clear(); // clear to allow reload
+                    ClearThumbnails(); // clear to allow reload
                 }
                 finally
                 {
@@ -232,8 +231,7 @@ namespace Telranix.ContentBrowser.Extension.LibraryItems
             updateEvent.WaitOne();
             try
             {
-                lock (dictImageSource)
-                    dictImageSource.Clear(); // clear to allow reload
+                ClearThumbnails(); // clear to allow reload
             }
             finally
             {

@@ -89,8 +89,8 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
         {
             get
             {
-                // The cache is created lazily on first read; the loaders and ThumbnailUpdate use
-                // it without a null check, so Thumbnail must be read before any of them run.
+                // The cache is created lazily on first read; the loaders use it without a null
+                // check, so Thumbnail must be read before any of them run.
                 if (this.dictImageSource == null)
                 {
                     this.dictImageSource = new Dictionary<int, ImageSource>();
@@ -239,8 +239,7 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             {
                 try
                 {
-                    lock (this.dictImageSource)
-                        this.dictImageSource.Clear();
+                    ClearThumbnails();
                 }
                 finally
                 {
@@ -258,8 +257,7 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             updateEvent.WaitOne();
             try
             {
-                lock (this.dictImageSource)
-                    this.dictImageSource.Clear();
+                ClearThumbnails();
             }
             finally
             {
