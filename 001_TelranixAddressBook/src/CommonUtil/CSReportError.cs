@@ -215,8 +215,8 @@ namespace Telranix.AddressBook.CommonUtil
 
 				Process proc = Process.GetCurrentProcess();
 				// Version details come from the process's main executable, not from this assembly.
-				string strFilePath2 = proc.MainModule.FileName;		
-				FileVersionInfo fileVersionInfo  = FileVersionInfo.GetVersionInfo(strFilePath2);
+				string strMainModulePath = proc.MainModule.FileName;		
+				FileVersionInfo fileVersionInfo  = FileVersionInfo.GetVersionInfo(strMainModulePath);
 
 				// company
 				//
@@ -352,13 +352,13 @@ namespace Telranix.AddressBook.CommonUtil
 				UInt32 VirtualTotal = 0;
 				UInt32 VirtualFree = 0;
 
-				WqlObjectQuery WMIQuery2 = new WqlObjectQuery(
+				WqlObjectQuery WMIOSQuery = new WqlObjectQuery(
 					"SELECT * FROM Win32_OperatingSystem"
 					);
-				ManagementObjectSearcher WMISearcher2 = new ManagementObjectSearcher(WMIQuery2);
+				ManagementObjectSearcher WMIOSSearcher = new ManagementObjectSearcher(WMIOSQuery);
 				// If several objects come back, only the last one's values are kept. These WMI
 				// sizes are in kilobytes.
-				foreach (ManagementObject WMIObject in WMISearcher2.Get()) 
+				foreach (ManagementObject WMIObject in WMIOSSearcher.Get()) 
 				{
 					PhysicalTotal = Convert.ToUInt32(WMIObject["TotalVisibleMemorySize"]);
 					PhysicalFree = Convert.ToUInt32(WMIObject["FreePhysicalMemory"]);
@@ -435,8 +435,8 @@ namespace Telranix.AddressBook.CommonUtil
 					wrt.WriteLine("Outlook Version: Not Installed");
 
 				String strAolVersion = null;
-				int strAolMinorVersion = GetAolVersion(ref strAolVersion);
-				if (strAolMinorVersion != 0)
+				int nAolVersion = GetAolVersion(ref strAolVersion);
+				if (nAolVersion != 0)
 					wrt.WriteLine("Aol Version: {0}", strAolVersion);
 				else
 					wrt.WriteLine("Aol Version: Not Installed");
@@ -479,40 +479,40 @@ namespace Telranix.AddressBook.CommonUtil
 			//Excel.Application
 			string strKeyPath = strOfficeApp+ "\\CurVer\\";
 
-			RegistryKey rkLocalMachine = Registry.ClassesRoot;
-			RegistryKey registryKeyOfficeApp = rkLocalMachine.OpenSubKey(strKeyPath);
+			RegistryKey rkClassesRoot = Registry.ClassesRoot;
+			RegistryKey registryKeyOfficeApp = rkClassesRoot.OpenSubKey(strKeyPath);
 			if (registryKeyOfficeApp == null)
 			{
 				strOfficeVersion = null;
 				return 0;
 			}
 			
-			String strExcelVersion = null;
-			String strMinorExcelVersion = null;
+			String strCurVer = null;
+			String strMinorVersion = null;
 			try
 			{ 
 				// A missing default value makes ToString throw; the catch turns that into "0",
 				// giving "Unknown 0" and a return of 0.
-				strExcelVersion = registryKeyOfficeApp.GetValue("").ToString();
+				strCurVer = registryKeyOfficeApp.GetValue("").ToString();
 				int nOffset;
-				if (strExcelVersion != null)
+				if (strCurVer != null)
 				{
 					// Microsoft Office Excel. Application.9		 <-----FIND AFTER Last "."
 									
-					nOffset = strExcelVersion.LastIndexOf(".");
+					nOffset = strCurVer.LastIndexOf(".");
 					// With no dot, LastIndexOf returns -1, so the offset is 0 and the whole string
 					// is kept.
 					nOffset = nOffset + 1;
-					strMinorExcelVersion = strExcelVersion.Remove(0, nOffset);
+					strMinorVersion = strCurVer.Remove(0, nOffset);
 				}
 			}
 			catch ( System.Exception )
 			{
-				strMinorExcelVersion = "0";
+				strMinorVersion = "0";
 			}
 			registryKeyOfficeApp.Close();
-			int nMinorExcelVersion = Convert.ToInt32(strMinorExcelVersion);
-			switch(nMinorExcelVersion)
+			int nMinorVersion = Convert.ToInt32(strMinorVersion);
+			switch(nMinorVersion)
 			{
 				case 6:
 					strOfficeVersion = "Office 95";
@@ -536,18 +536,18 @@ namespace Telranix.AddressBook.CommonUtil
 				{
 					// Any number above 12 maps to one general label rather than a specific
 					// release.
-					if (nMinorExcelVersion > 12)
+					if (nMinorVersion > 12)
 					{
 						strOfficeVersion = "Greater than Office 2007";
 					}
 					else
 					{
-						strOfficeVersion = "Unknown "+strMinorExcelVersion;
+						strOfficeVersion = "Unknown "+strMinorVersion;
 					}
 				}
 				break;
 			}
-			return nMinorExcelVersion;
+			return nMinorVersion;
 		}
 
 		/// <summary>
@@ -572,7 +572,7 @@ namespace Telranix.AddressBook.CommonUtil
 				strAppPath += "\\aol.exe";
 				Assembly assembly = null;
 				assembly = Assembly.LoadFrom(strAppPath);
-				if ((Assembly)null != assembly)
+				if (null != assembly)
 				{
 					strAolVersion = assembly.GetName().Version.ToString();
 				}

@@ -15,12 +15,10 @@ namespace Telranix.AddressBook.DataLayer
         {
             get
             {
-                string dbFilePath = (string)System.Environment.GetFolderPath(
+                return System.Environment.GetFolderPath(
                 System.Environment.SpecialFolder.LocalApplicationData) +
                 "\\" + Telranix.AddressBook.Properties.Settings.Default.CompanyName +
                 "\\" + Telranix.AddressBook.Properties.Settings.Default.ProductName;
-
-                return dbFilePath;
             }
         }
 
@@ -40,7 +38,7 @@ namespace Telranix.AddressBook.DataLayer
         {
             get
             {
-                string dbFilePath = (string)System.Environment.GetFolderPath(
+                string dbFilePath = System.Environment.GetFolderPath(
                 System.Environment.SpecialFolder.LocalApplicationData) +
                 "\\" + Telranix.AddressBook.Properties.Settings.Default.CompanyName +
                 "\\" + Telranix.AddressBook.Properties.Settings.Default.ProductName;

@@ -185,13 +185,13 @@ namespace Telranix.AddressBook.DataLayer.BusinessObject
             {
                 // Add an in-advance alert
                 DateTime date = EventDate.Value - InAdvanceDays;
-                DateTime fakeDate = ComputeDate(DateTime.Now.Year, date.Month, date.Day);
+                DateTime thisYearAdvanceDate = ComputeDate(DateTime.Now.Year, date.Month, date.Day);
 
                 DateTime now = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                 // The advance alert moves to today only when today lies strictly between the
                 // advance date and the event date, both taken in this year. For example, event on
                 // 20 June, 5 days in advance, today 17 June gives an alert on 17 June.
-                if (fakeDate < now && now < ComputeDate(now.Year, EventDate.Value.Month, EventDate.Value.Day))
+                if (thisYearAdvanceDate < now && now < ComputeDate(now.Year, EventDate.Value.Month, EventDate.Value.Day))
                 {
                     // Advance date is in the past and event date is after
                     date = now;

@@ -50,10 +50,9 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                 {
                     using (DbCommand cmd = DbCommandFactory.SelectRecordCount(conn, ContactTableSchema.TableName))
                     {
-                        object obj = cmd.ExecuteScalar();
                         // Convert.ToInt32 turns a DBNull result into 0. An exception is reported
                         // and then rethrown with its original stack.
-                        recordCount = Convert.ToInt32(obj);
+                        recordCount = Convert.ToInt32(cmd.ExecuteScalar());
                     }
                 }
             }
@@ -341,11 +340,11 @@ namespace Telranix.AddressBook.DataLayer.DataObject
 
         private static ContactList GetContactList(DataTable dt)
         {
-            int s;
+            int ignoredIndex;
             // This overload passes 0 as the selected ID, so newSelectedIndex is only looked up
             // against ID 0, and the result is thrown away.
             int? lastSelectedContactID = 0;
-            return GetContactList(dt, lastSelectedContactID, out s);
+            return GetContactList(dt, lastSelectedContactID, out ignoredIndex);
         }
 
         private static ContactList GetContactList(DataTable dt, int? lastSelectedContactID,out int newSelectedIndex)
@@ -373,10 +372,8 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                             // with.
                             if ((int)row[ScheduleTableSchema.IDField.Name] == reminderEvent.ScheduleID)
                             {
-                                string eventType = DbDataType.DbValue2String(row[ScheduleTableSchema.EventTypeField.Name]);
-                                Trigger trigger = ScheduleDao.TriggerFromDataRow(row);
-                                reminderEvent.EventType = eventType;
-                                reminderEvent.Trigger = trigger;
+                                reminderEvent.EventType = DbDataType.DbValue2String(row[ScheduleTableSchema.EventTypeField.Name]);
+                                reminderEvent.Trigger = ScheduleDao.TriggerFromDataRow(row);
                                 break;
                             }                        
                         }
@@ -416,8 +413,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
                 //test whether lastSelectedContactID exists?
                 if (lastSelectedContactID.HasValue && !selectIndexFound)
                 {
-                    Contact newContact = contacts[contacts.Count-1];
-                    if (lastSelectedContactID == newContact.ContactID)
+                    if (lastSelectedContactID == contact.ContactID)
                     {
                         newSelectedIndex = selectIndex;
                         selectIndexFound = true;
@@ -648,7 +644,7 @@ namespace Telranix.AddressBook.DataLayer.DataObject
             DataTable dt = null;
             using (DbConnection conn = _currentDb.OpenConnection())
             {                
-                using (DbCommand cmd = DbCommandFactory.SelectByField(conn, ContactTableSchema.TableName, fieldName, "=", fieldValue))
+                using (DbCommand cmd = DbCommandFactory.SelectByField(conn, ContactTableSchema.TableName, fieldName, DbCommandFactory.op_equal, fieldValue))
                 {
                     dt = CurrentDb.GetDataTable(cmd);                    
                 }

@@ -249,15 +249,15 @@ namespace Telranix.AddressBook.DataLayer.Helper
         /// Produces e.g. "CREATE TABLE Schedule ( ID integer NOT NULL , EventType nvarchar(100) ,
         /// CONSTRAINT PKID PRIMARY KEY  (ID)  )".
         /// </summary>
-        public static string GetBuildTableCommandText(string tableName, List<DbField> filedList,
+        public static string GetBuildTableCommandText(string tableName, List<DbField> fieldList,
             string primaryKeyName, string primaryKeyFieldName)
         {
             string sql = "CREATE TABLE " + tableName + " ( ";
 
-            int len = filedList.Count;
+            int len = fieldList.Count;
             for (int i = 0; i < len; i++)
             {
-                DbField field = filedList[i];
+                DbField field = fieldList[i];
                 string detail = field.Name + " " + field.Type + " , ";
 
                 sql += detail;

@@ -14,8 +14,7 @@ namespace Telranix.AddressBook.DataLayer.Helper
         {
             DbCommand command = DbCommandFactory.SelectMaxID(connection, tableName, fieldName);
             object result = command.ExecuteScalar();
-            int newID = result == DBNull.Value ? 0 : Convert.ToInt32(result) + 1;
-            return newID;
+            return result == DBNull.Value ? 0 : Convert.ToInt32(result) + 1;
         }
     }
 }

@@ -33,11 +33,6 @@ namespace Telranix.AddressBook.DataLayer.Schedule
         public const string NOVEL_END_SCHEDULE_EVENT = "NovelEndSchedule";
 
         /// <summary>
-        /// Access right used to open the named events
-        /// </summary>
-        private const uint EVENT_ALL_ACCESS = 0x1F0003;
-
-        /// <summary>
         /// Task providers
         /// </summary>
         private List<ITaskProvider> _taskProviders = new List<ITaskProvider>();
@@ -84,10 +79,9 @@ namespace Telranix.AddressBook.DataLayer.Schedule
         }
 
         /// <summary>
-        /// -1 is Timeout.Infinite and disables the timer; Resume restarts it with an immediate
-        /// check.
+        /// Stop disables the timer; Resume restarts it with an immediate check.
         /// </summary>
-        private void Stop() { _timer.Change(-1, -1); }
+        private void Stop() { _timer.Change(Timeout.Infinite, Timeout.Infinite); }
         private void Resume() { _timer.Change(0, 5000); }
 
         private void SynchronizeTasksThread()
@@ -124,7 +118,7 @@ namespace Telranix.AddressBook.DataLayer.Schedule
             {
                 // Waits for any one event with no timeout; the result is the index of the signaled
                 // event.
-                uint value = Win32APIs.WaitForMultipleObjects((uint)waitEvents.Length, waitEvents, false, uint.MaxValue);
+                uint value = Win32APIs.WaitForMultipleObjects((uint)waitEvents.Length, waitEvents, false, Win32APIs.INFINITE);
 
                 // The timer is stopped first so no new check starts while tasks are being rebuilt.
                 if (0 == value || 1 == value || 2 == value)
@@ -172,7 +166,7 @@ namespace Telranix.AddressBook.DataLayer.Schedule
         private void MidnightTimer_TimeReached(DateTime Time)
         {
             // The event is opened by name; if it does not exist yet, the signal is dropped.
-            IntPtr midnightEvent = Win32APIs.OpenEvent(EVENT_ALL_ACCESS, false, NOVEL_MIDNIGHT_REACHED_EVENT);
+            IntPtr midnightEvent = Win32APIs.OpenEvent(Win32APIs.EVENT_ALL_ACCESS, false, NOVEL_MIDNIGHT_REACHED_EVENT);
             if (IntPtr.Zero != midnightEvent) 
             {
                 Win32APIs.SetEvent(midnightEvent);
@@ -182,7 +176,7 @@ namespace Telranix.AddressBook.DataLayer.Schedule
 
         private void SystemEvents_TimeChanged(object sender, EventArgs e)
         {
-            IntPtr systimeEvent = Win32APIs.OpenEvent(EVENT_ALL_ACCESS, false, NOVEL_SYSTIME_CHANGED_EVENT);
+            IntPtr systimeEvent = Win32APIs.OpenEvent(Win32APIs.EVENT_ALL_ACCESS, false, NOVEL_SYSTIME_CHANGED_EVENT);
             if (IntPtr.Zero != systimeEvent) 
             {
                 Win32APIs.SetEvent(systimeEvent);

@@ -34,8 +34,8 @@ namespace Telranix.AddressBook.DataLayer.TableSchema
 
         static public List<DbIndex> IndexList
         {
-            // A single index on NextActionDate, presumably to support lookups by the next action
-            // date.
+            // A single index on NextActionDate, for ScheduleDao.SelectTillDate's lookup by the
+            // next action date.
             get
             {
                 List<DbIndex> list = new List<DbIndex>();
