@@ -288,14 +288,14 @@ namespace ContentBroswer.Core
                 // subcategory matches appear.
                 ObservableCollection<ContentItem> temp = BuildSearchResultOverride();
 
-                foreach (var sc in CategoryChildren)
+                foreach (var subCategory in CategoryChildren)
                 {
                     // Pushing the keyword down drops a subcategory's cached result only when its
                     // keyword differs.
-                    sc.SearchKeyword = searchKeyword;
-                    foreach (var ac in sc.SearchResult)
+                    subCategory.SearchKeyword = searchKeyword;
+                    foreach (var content in subCategory.SearchResult)
                     {
-                        temp.Add(ac);
+                        temp.Add(content);
                     }
                 }
 

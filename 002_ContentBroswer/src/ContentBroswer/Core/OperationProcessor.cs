@@ -201,7 +201,7 @@ namespace ContentBroswer.Core
                         }
                     }
 
-                    op = DequeueOperation(); ;
+                    op = DequeueOperation();
                 }
             }
         }
