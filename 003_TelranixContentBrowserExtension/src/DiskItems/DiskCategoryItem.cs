@@ -40,12 +40,12 @@ namespace Telranix.ContentBrowser.Extension.DiskItems
                 else if(Directory.Exists(this.Path))
                 {
                     var info = new DirectoryInfo(this.Path);
-                    foreach(var dicInfo in info.GetDirectories())
+                    foreach(var dirInfo in info.GetDirectories())
                     {
                         var subCat = new DiskCategoryItem();
                         subCat.Parent = this;
-                        subCat.Path = dicInfo.FullName;
-                        subCat.Name = dicInfo.Name;
+                        subCat.Path = dirInfo.FullName;
+                        subCat.Name = dirInfo.Name;
                         subCat.FileTypes = this.FileTypes;
                         result.Add(subCat);
                     }

@@ -39,8 +39,7 @@ namespace Telranix.ContentBrowser.Extension.QuoteItems
 
         protected ObservableCollection<ContentItem> GetItemsBySearch(string strSearch)
         {
-            se_SearchResult<se_SearchItemIntId> lstResult = null;
-            lstResult = m_SearchIndex.QueryItemsBySearchExpression(strSearch);
+            se_SearchResult<se_SearchItemIntId> lstResult = m_SearchIndex.QueryItemsBySearchExpression(strSearch);
             List<ContentItem> lstContent = new List<ContentItem>();
             if (lstResult == null) return new ObservableCollection<ContentItem>(lstContent);
 

@@ -347,9 +347,9 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             return children;
         }
 
-        private ObservableCollection<ContentItem> BuildSearchResultRecursively(string searchPhase)
+        private ObservableCollection<ContentItem> BuildSearchResultRecursively(string searchPhrase)
         {
-            ObservableCollection<ContentItem> children = GetLayoutsBySearch(searchPhase);
+            ObservableCollection<ContentItem> children = GetLayoutsBySearch(searchPhrase);
 
             return children;
         }
@@ -382,15 +382,15 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                     // skipped so the designer does not touch the disk.
                     if (String.IsNullOrEmpty(Path) && !DesignerProperties.GetIsInDesignMode(new DependencyObject()))
                     {
-                        string[] drivers = Directory.GetLogicalDrives();
+                        string[] drives = Directory.GetLogicalDrives();
 
-                        foreach (string diverName in drivers)
+                        foreach (string driveName in drives)
                         {
                             TemplateCategoryItem categoryItem = new TemplateCategoryItem();
                             categoryItem.Parent = this;
-                            categoryItem.Path = diverName;
+                            categoryItem.Path = driveName;
                             categoryItem.IsESDVersion = true;
-                            categoryItem.Name = diverName;
+                            categoryItem.Name = driveName;
                             children.Add(categoryItem);
                         }
                     }
@@ -497,19 +497,19 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                                 }
                             }
 
-                            string xml = Path.TrimEnd(new char[] { '\\' }).ToLower();
+                            string thisFolder = Path.TrimEnd(new char[] { '\\' }).ToLower();
                             // Compares this path with the catalog's folder; only a subfolder needs
                             // the extra XPath steps.
-                            string xml2 = originalPath.Replace("Layoutsall.xml", "").TrimEnd(new char[] { '\\' }).ToLower();
-                            if (xml != xml2)
+                            string catalogFolder = originalPath.Replace("Layoutsall.xml", "").TrimEnd(new char[] { '\\' }).ToLower();
+                            if (thisFolder != catalogFolder)
                             {
                                 // Each folder below the catalog root adds one nesting level. For
                                 // "a\b" the query becomes
                                 // layouts/layout1[@name="a"]/layout2[@name="b"]/layout3.
-                                var xml3 = Path.ToLower().Replace(originalPath.Replace("Layoutsall.xml", "").ToLower(), "").Split(new char[] { '\\' });
-                                for (int i = 0; i < xml3.Length; i++)
+                                var segments = Path.ToLower().Replace(originalPath.Replace("Layoutsall.xml", "").ToLower(), "").Split(new char[] { '\\' });
+                                for (int i = 0; i < segments.Length; i++)
                                 {
-                                    xpathquery += @"[@name = """ + xml3[i] + @"""]/layout" + (i + 2).ToString();
+                                    xpathquery += @"[@name = """ + segments[i] + @"""]/layout" + (i + 2).ToString();
                                 }
 
                             }
@@ -538,10 +538,10 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                                     {
                                         item.Name = name;
                                     }
-                                    TextInfo myTI = new CultureInfo("en-US", false).TextInfo;
+                                    TextInfo enUsTextInfo = new CultureInfo("en-US", false).TextInfo;
                                     // Catalog category names are shown in en-US title case,
                                     // whatever the current culture.
-                                    item.Name = myTI.ToTitleCase(item.Name);
+                                    item.Name = enUsTextInfo.ToTitleCase(item.Name);
                                     children.Add(item);
                                 }
                             }
@@ -553,14 +553,14 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                 {
                     if (String.IsNullOrEmpty(Path) && !DesignerProperties.GetIsInDesignMode(new DependencyObject()))
                     {
-                        string[] drivers = Directory.GetLogicalDrives();
+                        string[] drives = Directory.GetLogicalDrives();
 
-                        foreach (string diverName in drivers)
+                        foreach (string driveName in drives)
                         {
                             TemplateCategoryItem categoryItem = new TemplateCategoryItem();
                             categoryItem.Parent = this;
-                            categoryItem.Path = diverName;
-                            categoryItem.Name = diverName;
+                            categoryItem.Path = driveName;
+                            categoryItem.Name = driveName;
                             children.Add(categoryItem);
                         }
                     }
@@ -663,10 +663,10 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
                     if (string.IsNullOrEmpty(originalPath))
                     {
                         int pos = Path.LastIndexOf('\\');
-                        String strpatbase = Path.Substring(0, pos) + "\\";
+                        String strPathBase = Path.Substring(0, pos) + "\\";
 
-                        originalPath = strpatbase + "Layouts.xml";
-                        originalIndexPath = strpatbase + "Layouts_index.dat";
+                        originalPath = strPathBase + "Layouts.xml";
+                        originalIndexPath = strPathBase + "Layouts_index.dat";
                     }
 
                     if (System.IO.File.Exists(originalPath) && !Path.Contains(@"layouts - blanks\en-us"))
@@ -690,10 +690,10 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
 
                         // Each path segment under the catalog root selects one more layoutN level
                         // by name, and layoutfile nodes below it become the items.
-                        var arr = Path.ToLower().Replace(originalPath.Replace("Layoutsall.xml", "").ToLower(), "").Split(new char[] { '\\' });
-                        for (int i = 0; i < arr.Length; i++)
+                        var segments = Path.ToLower().Replace(originalPath.Replace("Layoutsall.xml", "").ToLower(), "").Split(new char[] { '\\' });
+                        for (int i = 0; i < segments.Length; i++)
                         {
-                            xpathquery += @"/layout" + (i + 1).ToString() + @"[@name = """ + arr[i] + @"""]";
+                            xpathquery += @"/layout" + (i + 1).ToString() + @"[@name = """ + segments[i] + @"""]";
                         }
 
                         XmlNodeList nodes = xDoc.SelectNodes(xpathquery + @"/layoutfile");
@@ -785,8 +785,8 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
         {
             // The keyword is lowercased so it matches the index case, and a null SearchKeyword
             // throws here.
-            string searchPhase = SearchKeyword.ToLower();
-            return BuildSearchResultRecursively(searchPhase);
+            string searchPhrase = SearchKeyword.ToLower();
+            return BuildSearchResultRecursively(searchPhrase);
         }
 
 

@@ -154,23 +154,22 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
         {
             if (this.IsESDVersion)
             {
-                bool isReady = false;
-                byte[] _data = null;
-                ESDImageProcessor.ESDImgProcessor _esdImg = new ESDImageProcessor.ESDImgProcessor();
-                _data = _esdImg.GetThumbnailData(this.LAXPath, this.LAXIndex, idx, ref isReady, ref updateEvent, this.ThumbnailUpdate);
-                if (_data != null && _data.Length > 0)
+                bool isUpdatingRequired = false;
+                byte[] data = null;
+                ESDImageProcessor.ESDImgProcessor esdImg = new ESDImageProcessor.ESDImgProcessor();
+                data = esdImg.GetThumbnailData(this.LAXPath, this.LAXIndex, idx, ref isUpdatingRequired, ref updateEvent, this.ThumbnailUpdate);
+                if (data != null && data.Length > 0)
                 {
-                    // isReady is stored inverted: IsThumbnailReady is false when the processor
-                    // reports isReady as true.
-                    this.IsThumbnailReady = !isReady;
+                    // The item is ready only when no download is pending.
+                    this.IsThumbnailReady = !isUpdatingRequired;
                     lock (this.dictImageSource)
                     {
-                        this.dictImageSource[idx] = ContentItem.GetBitmapFromBytes(_data) as ImageSource;
+                        this.dictImageSource[idx] = ContentItem.GetBitmapFromBytes(data);
                     }
                 }
                 else
                 {
-                    this.IsThumbnailReady = !isReady;
+                    this.IsThumbnailReady = !isUpdatingRequired;
                     lock (this.dictImageSource)
                     {
                         // An empty or null result is still cached as null, so this size is not
@@ -181,11 +180,11 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
             }
             else
             {
-                byte[] _data = AexProcessor.ExtractThumbnailData(this.LAXPath, this.LAXIndex, idx);
+                byte[] data = AexProcessor.ExtractThumbnailData(this.LAXPath, this.LAXIndex, idx);
                 this.IsThumbnailReady = true;
                 lock (this.dictImageSource)
                 {
-                    this.dictImageSource[idx] = ContentItem.GetBitmapFromBytes(_data) as ImageSource;
+                    this.dictImageSource[idx] = ContentItem.GetBitmapFromBytes(data);
                 }
             }
         }
@@ -196,8 +195,8 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
         /// </summary>
         private void LoadThumbnail_AsyncCompleted(IAsyncResult ar)
         {
-            System.Runtime.Remoting.Messaging.AsyncResult at = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
-            LoadThumbnailDelegate ltd = (LoadThumbnailDelegate)at.AsyncDelegate;
+            System.Runtime.Remoting.Messaging.AsyncResult result = (System.Runtime.Remoting.Messaging.AsyncResult)ar;
+            LoadThumbnailDelegate ltd = (LoadThumbnailDelegate)result.AsyncDelegate;
             // EndInvoke completes the BeginInvoke call and rethrows any exception from
             // LoadThumbnail_Async here; a failed load is dropped with no change raised.
             try
@@ -271,14 +270,14 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
         /// </summary>
         public void LoadThumbnail()
         {
-            ESDImageProcessor.ESDImgProcessor _esdImg = new ESDImageProcessor.ESDImgProcessor();
-            byte[] _data = _esdImg.DownloadThumbnailData(this.LAXPath, this.LAXIndex, this.thumbnailSizeIndex);
-            if (_data != null && _data.Length > 0)
+            ESDImageProcessor.ESDImgProcessor esdImg = new ESDImageProcessor.ESDImgProcessor();
+            byte[] data = esdImg.DownloadThumbnailData(this.LAXPath, this.LAXIndex, this.thumbnailSizeIndex);
+            if (data != null && data.Length > 0)
             {
                 lock (this.dictImageSource)
                 {
                     this.dictImageSource.Clear();
-                    this.dictImageSource[this.thumbnailSizeIndex] = ContentItem.GetBitmapFromBytes(_data) as ImageSource;
+                    this.dictImageSource[this.thumbnailSizeIndex] = ContentItem.GetBitmapFromBytes(data);
                 }
                 this.IsThumbnailReady = true;
                 this.RaisePropertyChanged("IsThumbnailReady");
