@@ -66,8 +66,8 @@ namespace Telranix.MediaExpert.Interop
         }
 
         /// <summary>
-        /// Blocks until the action has run on the dispatcher thread. The caller holds the lock on a
-        /// while queueing, and Wait releases it, so the pulse cannot arrive before the wait.
+        /// Blocks until the action has run on the dispatcher thread. The caller holds the lock on the
+        /// invocation while queueing, and Wait releases it, so the pulse cannot arrive before the wait.
         /// Once the dispatcher is disposed, an action that it has not run throws
         /// ObjectDisposedException. Calling this from the dispatcher thread itself would deadlock.
         /// </summary>
@@ -76,8 +76,8 @@ namespace Telranix.MediaExpert.Interop
             Exception exception = null;
             bool done = false;
             Thread thread = _thread;
-            Action a = null;
-            a = () =>
+            Action invocation = null;
+            invocation = () =>
             {
                 try
                 {
@@ -87,22 +87,22 @@ namespace Telranix.MediaExpert.Interop
                 {
                     exception = ex;
                 }
-                lock (a)
+                lock (invocation)
                 {
                     done = true;
-                    Monitor.Pulse(a);
+                    Monitor.Pulse(invocation);
                 }
             };
-            lock (a)
+            lock (invocation)
             {
                 if (thread == null)
                 {
                     throw new ObjectDisposedException(GetType().Name);
                 }
-                BeginInvoke(a);
+                BeginInvoke(invocation);
                 while (!done)
                 {
-                    if (!Monitor.Wait(a, 1000) && !done && !thread.IsAlive)
+                    if (!Monitor.Wait(invocation, 1000) && !done && !thread.IsAlive)
                     {
                         throw new ObjectDisposedException(GetType().Name);
                     }
@@ -120,7 +120,7 @@ namespace Telranix.MediaExpert.Interop
             List<Action> list = new List<Action>();
             // The first pass skips the wait, so the ping callback runs at once and connects on
             // startup.
-            bool flag = true;
+            bool firstPass = true;
             while (!_isDisposed)
             {
                 lock (_queue)
@@ -129,7 +129,7 @@ namespace Telranix.MediaExpert.Interop
                     {
                         break;
                     }
-                    if (_queue.Count == 0 && !flag)
+                    if (_queue.Count == 0 && !firstPass)
                     {
                         // The 5000 ms timeout sets the ping interval. The wait also ends when work
                         // is queued or on dispose.
@@ -145,7 +145,7 @@ namespace Telranix.MediaExpert.Interop
                         _queue.Clear();
                     }
                 }
-                flag = false;
+                firstPass = false;
                 if (list.Count == 0)
                 {
                     if (_isDisposed)

@@ -12,13 +12,13 @@ namespace Telranix.MediaExpert.Interop
     /// </summary>
     public static class TrayServiceClient
     {
-        private static TrayServiceClient.InternalClient _client;
-        private static readonly ActionDispatcher Dispatcher = new ActionDispatcher(new Action(TrayServiceClient.HandleCheckPing));
+        private static InternalClient _client;
+        private static readonly ActionDispatcher Dispatcher = new ActionDispatcher(HandleCheckPing);
         private static InternalStreamClient _streamClient;
 
         static TrayServiceClient()
         {
-            AppDomain.CurrentDomain.DomainUnload += new EventHandler(HandleDomainUnload);
+            AppDomain.CurrentDomain.DomainUnload += HandleDomainUnload;
         }
 
         public static event Action<Guid> PhotoChanged;
@@ -77,12 +77,12 @@ namespace Telranix.MediaExpert.Interop
         /// </summary>
         private static void Connect()
         {
-            _client = new TrayServiceClient.InternalClient(new InstanceContext(new TrayServiceClient.InternalCallback()));
+            _client = new InternalClient(new InstanceContext(new InternalCallback()));
             _client.Open();
             _streamClient = new InternalStreamClient();
             _streamClient.Open();
             _client.InternalChannel.Subscribe();
-            TrayServiceClient.RaiseTrayChanged();
+            RaiseTrayChanged();
         }
 
         public static Stream DownloadPhoto(Guid photoId)
@@ -132,7 +132,7 @@ namespace Telranix.MediaExpert.Interop
         /// </summary>
         public static PhotoInfo[] GetPhotos(bool startPhotoExplosion = false)
         {
-            return Call<PhotoInfo[]>(() => _client.InternalChannel.GetPhotos() ?? new PhotoInfo[0], startPhotoExplosion);
+            return Call(() => _client.InternalChannel.GetPhotos() ?? new PhotoInfo[0], startPhotoExplosion);
         }
 
         public static Stream GetPhotoThumbnail(Guid photoId)
@@ -158,16 +158,16 @@ namespace Telranix.MediaExpert.Interop
                 {
                 }
             }
-            if (TrayServiceClient._client != null) TrayServiceClient._client.Abort();
+            if (_client != null) _client.Abort();
             if (_streamClient != null) _streamClient.Abort();
-            TrayServiceClient._client = null;
+            _client = null;
             try
             {
                 Connect();
             }
             catch
             {
-                TrayServiceClient._client = null;
+                _client = null;
             }
         }
 
@@ -265,7 +265,7 @@ namespace Telranix.MediaExpert.Interop
             /// </summary>
             public InternalStreamClient() : base(new NetNamedPipeBinding(NetNamedPipeSecurityMode.None)
             {
-                MaxReceivedMessageSize = 2147483647L,
+                MaxReceivedMessageSize = int.MaxValue,
                 TransferMode = TransferMode.StreamedResponse
             }, new EndpointAddress(new Uri("net.pipe://8B408EFE-EA51-4DF6-BBD4-53C73C7153F1/StreamService"), new System.ServiceModel.Channels.AddressHeader[0]))
             {
