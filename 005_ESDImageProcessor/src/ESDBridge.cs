@@ -14,15 +14,15 @@ namespace ESDImageProcessor
     {
         public void AexGraphicDownloadLoc(AEXLAXLocation loc)
         {
-            ESDImgProcessor m_ESDImgProcessor = new ESDImgProcessor();
+            ESDImgProcessor esdImgProcessor = new ESDImgProcessor();
 
             string content = string.Empty;
 
             // Only fetches from the web when a graphic reference could be pulled from the package
             // at this index.
-            if (m_ESDImgProcessor.ExtractImageFromAex(loc.Path, loc.Index, ref content))
+            if (esdImgProcessor.ExtractImageFromAex(loc.Path, loc.Index, ref content))
             {
-                m_ESDImgProcessor.GetGraphicFromWeb(content);
+                esdImgProcessor.GetGraphicFromWeb(content);
             }
 
             //if content is not an ESD graphic for example a flash file
@@ -68,8 +68,7 @@ namespace ESDImageProcessor
                 //with what we expect by using directory search method
                 if (File.Exists(aexPath))
                 {
-                    string userPath = ESDImgProcessor.graphicFolder;
-                    DirectoryInfo di = new DirectoryInfo(userPath);
+                    DirectoryInfo di = new DirectoryInfo(ESDImgProcessor.graphicFolder);
 
                     // Searches the whole graphic folder tree for the first file whose full path
                     // matches ignoring case, then takes that file's on-disk spelling. If nothing
@@ -128,8 +127,7 @@ namespace ESDImageProcessor
                 //with what we expect by using directory search method
                 if (File.Exists(aexPath))
                 {
-                    string userPath = ESDImgProcessor.graphicFolder;
-                    DirectoryInfo di = new DirectoryInfo(userPath);
+                    DirectoryInfo di = new DirectoryInfo(ESDImgProcessor.graphicFolder);
                     
                     foreach (FileInfo fi in di.GetFiles("*.aex", SearchOption.AllDirectories))
                     {
@@ -161,7 +159,7 @@ namespace ESDImageProcessor
         public void GraphicDragDrop(System.Collections.Specialized.StringCollection files, IList<AEXLAXLocation> selectedItems)
         {
             // One processor is reused for every selected item.
-            ESDImgProcessor espImgProcessor = new ESDImgProcessor();
+            ESDImgProcessor esdImgProcessor = new ESDImgProcessor();
 
             foreach (AEXLAXLocation loc in selectedItems)
             {
@@ -169,9 +167,9 @@ namespace ESDImageProcessor
 
                 // A failed extraction only skips the fetch for this item; its entries are still
                 // added below.
-                if (espImgProcessor.ExtractImageFromAex(loc.Path, loc.Index, ref content))
+                if (esdImgProcessor.ExtractImageFromAex(loc.Path, loc.Index, ref content))
                 {
-                    espImgProcessor.GetGraphicFromWeb(content);
+                    esdImgProcessor.GetGraphicFromWeb(content);
                 }
 
                 //if content is not an ESD graphic for example a flash file
