@@ -103,7 +103,7 @@ namespace ESDImageProcessor
         public static void CopyDirectoryTree(string root, string targetPath)
         {
            
-            String[] file = null;
+            String[] files = null;
 
             try
             {
@@ -112,7 +112,7 @@ namespace ESDImageProcessor
                     Directory.CreateDirectory(targetPath);
                 }
 
-                file = Directory.GetFiles(root);
+                files = Directory.GetFiles(root);
             }
             catch (UnauthorizedAccessException e)
             {
@@ -123,9 +123,9 @@ namespace ESDImageProcessor
                 CSReportError.ReportError(e.Message);
             }
 
-            if (file != null)
+            if (files != null)
             {
-                foreach (string f in file)
+                foreach (string f in files)
                 {
                     string fileName = Path.GetFileName(f);
                     string destFile = Path.Combine(targetPath, fileName);
@@ -134,9 +134,9 @@ namespace ESDImageProcessor
 
                 DirectoryInfo rootDirs = new DirectoryInfo(root);
 
-                DirectoryInfo[] directorys = rootDirs.GetDirectories("*.*");
+                DirectoryInfo[] directories = rootDirs.GetDirectories("*.*");
 
-                foreach (DirectoryInfo d in directorys)
+                foreach (DirectoryInfo d in directories)
                 {
                     CopyDirectoryTree(d.FullName, targetPath + "\\" + d.Name);
                 }
@@ -147,21 +147,21 @@ namespace ESDImageProcessor
 
         public static bool CopyThumbnailCache()
         {
-            string targetPath = ESDImgProcessor.userFolder + "Layouts";
-            string targetPath1 = ESDImgProcessor.userFolder + "Graphics";
-            String sourcePath = ESDImgProcessor.appFolder + "\\ThumbCache\\Layouts";
-            String sourcePath1 = ESDImgProcessor.appFolder + "\\ThumbCache\\Graphics";
-            if (Directory.Exists(targetPath) == false)
+            string layoutsTargetPath = ESDImgProcessor.userFolder + "Layouts";
+            string graphicsTargetPath = ESDImgProcessor.userFolder + "Graphics";
+            String layoutsSourcePath = ESDImgProcessor.appFolder + "\\ThumbCache\\Layouts";
+            String graphicsSourcePath = ESDImgProcessor.appFolder + "\\ThumbCache\\Graphics";
+            if (Directory.Exists(layoutsTargetPath) == false)
             {
                
                 try
                 {
-                    if (!Directory.Exists(targetPath))
+                    if (!Directory.Exists(layoutsTargetPath))
                     {
-                        Directory.CreateDirectory(targetPath);
+                        Directory.CreateDirectory(layoutsTargetPath);
                     }
 
-                    CopyDirectoryTree(sourcePath, targetPath);
+                    CopyDirectoryTree(layoutsSourcePath, layoutsTargetPath);
                 }
                 catch (Exception e)
                 {
@@ -170,17 +170,17 @@ namespace ESDImageProcessor
 
             }
 
-            if (Directory.Exists(targetPath1) == false)
+            if (Directory.Exists(graphicsTargetPath) == false)
             {
                 try
                 {
-                    if (!Directory.Exists(targetPath1))
+                    if (!Directory.Exists(graphicsTargetPath))
                     {
-                        Directory.CreateDirectory(targetPath1);
+                        Directory.CreateDirectory(graphicsTargetPath);
                     }
 
-                    CopyDirectoryTree(sourcePath, targetPath);
-                    CopyDirectoryTree(sourcePath1, targetPath1);
+                    CopyDirectoryTree(layoutsSourcePath, layoutsTargetPath);
+                    CopyDirectoryTree(graphicsSourcePath, graphicsTargetPath);
                 }
                 catch (Exception e)
                 {

@@ -14,7 +14,7 @@ namespace ESDImageProcessor
     public class ESDDownloadThumbnail
     {
         protected ESDImgProcessor.DoImageUpdateCallback _imageUpdateCallback;
-        private ManualResetEvent downloadwEvent;
+        private ManualResetEvent downloadEvent;
 
         private string thumbnailsCollection = string.Empty;
         public ESDDownloadThumbnail(string thumbCollFiles, ESDImgProcessor.DoImageUpdateCallback imageUpdateCallback)
@@ -27,30 +27,30 @@ namespace ESDImageProcessor
         {
             string localPath = ESDImgProcessor.userFolder;
 
-            string downloadP = thumbnailsCollection.Replace(localPath, "");
+            string downloadPath = thumbnailsCollection.Replace(localPath, "");
 
             string extension = string.Empty;
             bool zip = false;
 
-            string fullP = thumbnailsCollection;
+            string fullPath = thumbnailsCollection;
 
-            if (!File.Exists(fullP))
+            if (!File.Exists(fullPath))
             {
                 ESDDownloadProcessor downloadProcessor = new ESDDownloadProcessor();
 
-                byte[] data = downloadProcessor.DownloadImageFromWeb(downloadP, ref extension, ref zip, ESDImgProcessor.productID);
+                byte[] data = downloadProcessor.DownloadImageFromWeb(downloadPath, ref extension, ref zip, ESDImgProcessor.productID);
 
                 if (data != null)
                 {
-                    if (File.Exists(fullP) == false)
+                    if (File.Exists(fullPath) == false)
                     {
                         if (zip)
                         {
-                            downloadProcessor.UnCompressData(fullP, data);
+                            downloadProcessor.UnCompressData(fullPath, data);
                         }
                         else
                         {
-                            downloadProcessor.SaveImageDataToFile(fullP, data);
+                            downloadProcessor.SaveImageDataToFile(fullPath, data);
                         }
                     }
                 }
@@ -70,43 +70,43 @@ namespace ESDImageProcessor
         public ESDDownloadThumbnail(string thumbCollFiles, ManualResetEvent dwEvent)
         {
             thumbnailsCollection = thumbCollFiles;
-            downloadwEvent = dwEvent;
+            downloadEvent = dwEvent;
         }
 
         public void DownloadImageThread()
         {
             string localPath = ESDImgProcessor.userFolder;
 
-            string downloadP = thumbnailsCollection.Replace(localPath, "");
+            string downloadPath = thumbnailsCollection.Replace(localPath, "");
 
             string extension = string.Empty;
             bool zip = false;
 
-            string fullP = thumbnailsCollection;
+            string fullPath = thumbnailsCollection;
 
-            if (!File.Exists(fullP))
+            if (!File.Exists(fullPath))
             {
                 ESDDownloadProcessor downloadProcessor = new ESDDownloadProcessor();
 
-                byte[] data = downloadProcessor.DownloadImageFromWeb(downloadP, ref extension, ref zip, ESDImgProcessor.productID);
+                byte[] data = downloadProcessor.DownloadImageFromWeb(downloadPath, ref extension, ref zip, ESDImgProcessor.productID);
 
                 if (data != null)
                 {
-                    if (File.Exists(fullP) == false)
+                    if (File.Exists(fullPath) == false)
                     {
                         if (zip)
                         {
-                            downloadProcessor.UnCompressData(fullP, data);
+                            downloadProcessor.UnCompressData(fullPath, data);
                         }
                         else
                         {
-                            downloadProcessor.SaveImageDataToFile(fullP, data);
+                            downloadProcessor.SaveImageDataToFile(fullPath, data);
                         }
                     }
                 }
             }
 
-            downloadwEvent.Set();
+            downloadEvent.Set();
 
             // Delete 
             lock (ESDImgProcessor.downloadQueueList)
@@ -267,12 +267,12 @@ namespace ESDImageProcessor
 
                 if (!ret)
                 {
-                    Action reportNwWorkInfo = () =>
+                    Action diagnoseConnection = () =>
                     {
-                        bool bFlag = true;
+                        bool checksPassed = true;
                         WebRequest request = null;
                         WebResponse response = null;
-                        if (bFlag)
+                        if (checksPassed)
                         {
                             try
                             {
@@ -284,7 +284,7 @@ namespace ESDImageProcessor
 
                                 CSReportError.ReportError("ESD connection Diagnostic: No Internet Connection available");
                                 ReportNetworkInfo();
-                                bFlag = false;
+                                checksPassed = false;
                             }
                             finally
                             {
@@ -298,7 +298,7 @@ namespace ESDImageProcessor
                             }
                         }
 
-                        if (bFlag)
+                        if (checksPassed)
                         {
                             Uri uri = new Uri(ESDImgProcessor.pWebserviceURL);
                             PingReply pingReply;
@@ -309,11 +309,11 @@ namespace ESDImageProcessor
                             {
                                 CSReportError.ReportError(String.Format("ESD connection Diagnostic: Ping failed: {0}", pingReply.ToString()));
                                 ReportNetworkInfo();
-                                bFlag = false;
+                                checksPassed = false;
                             }
                         }
 
-                        if (bFlag)
+                        if (checksPassed)
                         {
                             try
                             {
@@ -324,7 +324,7 @@ namespace ESDImageProcessor
                             {
                                 CSReportError.ReportError("ESD connection Diagnostic: HTTP request to primary web service failed");
                                 ReportNetworkInfo();
-                                bFlag = false;
+                                checksPassed = false;
                             }
                             finally
                             {
@@ -338,7 +338,7 @@ namespace ESDImageProcessor
                         }
                     };
 
-                    reportNwWorkInfo.BeginInvoke(null, null);
+                    diagnoseConnection.BeginInvoke(null, null);
                     
                 }
 
@@ -408,11 +408,11 @@ namespace ESDImageProcessor
 
         }
 
-        public void GetThumbnailNumberFromServer(ManualResetEvent connetionEvent)
+        public void GetThumbnailNumberFromServer(ManualResetEvent connectionEvent)
         {
             try
             {
-                connEvent = connetionEvent;
+                connEvent = connectionEvent;
                 Thread thread = new Thread(GetThumbnailNumber);
                 thread.IsBackground = true;
                 thread.Start();
@@ -588,7 +588,7 @@ namespace ESDImageProcessor
                 byte[] buf = new byte[2000];
                 int len;
 
-                while ((len = zipFile.Read(buf, 0, 2000)) > 0)
+                while ((len = zipFile.Read(buf, 0, buf.Length)) > 0)
                     outZStream.Write(buf, 0, len);
                 outZStream.Flush();
             }

@@ -128,7 +128,7 @@ namespace ESDImageProcessor
         /// </summary>
         public int GetImageIndexFromName(string imageName, string filePath)
         {
-            int nImaIdx = 0;
+            int nImgIdx = 0;
 
             if (imgLibDict == null || !imgLibDict.ContainsKey(filePath))
             {
@@ -136,12 +136,12 @@ namespace ESDImageProcessor
             }
             List<ImageTableInfo> imglist = imgLibDict[filePath];
 
-            foreach (ImageTableInfo imagInfo in imglist)
+            foreach (ImageTableInfo imgInfo in imglist)
             {
-                ++nImaIdx;
-                if (imagInfo.orgImageName == imageName)
+                ++nImgIdx;
+                if (imgInfo.orgImageName == imageName)
                 {
-                    return nImaIdx;
+                    return nImgIdx;
                 }
             }
             return 0;
@@ -150,8 +150,8 @@ namespace ESDImageProcessor
         public List<string> GetImageNameList(string filePath)
         {
             List<string> nameList = new List<string>();
-            long image = GetImageCount(filePath);
-            if (imgLibDict != null && image > 0)
+            long imageCount = GetImageCount(filePath);
+            if (imgLibDict != null && imageCount > 0)
             {
                 foreach (ImageTableInfo imgInfo in imgLibDict[filePath])
                 {
@@ -384,17 +384,17 @@ namespace ESDImageProcessor
             // The header is taken as valid only when a table of Headers[1] entries of 532 bytes,
             // starting at Headers[5], ends exactly at the end of the file. Example: 3 entries with
             // the table at 1000 need a file length of 1000 + 3 * 532 = 2596.
-            if ((long)(532u * Headers[1] + Headers[5]) != fLength)
+            if ((long)((uint)fileInfoBlockSize * Headers[1] + Headers[5]) != fLength)
             {
                 // Otherwise the count is worked out as if the table filled everything after the
                 // 48-byte header. A length of 48 + 3 * 532 = 1644 gives 3. Any remainder gives 0,
                 // and with 0 the caller reads no table and caches nothing.
-                int tmp = ((int)fLength - fileHeaderSize) / fileInfoBlockSize;
-                if (tmp * fileInfoBlockSize != fLength - fileHeaderSize)
+                int countFromLength = ((int)fLength - fileHeaderSize) / fileInfoBlockSize;
+                if (countFromLength * fileInfoBlockSize != fLength - fileHeaderSize)
                 {
-                    tmp = 0;
+                    countFromLength = 0;
                 }
-                nCount = tmp;
+                nCount = countFromLength;
             }
 
             // The table start always comes from Headers[5], even when the count was worked out
@@ -445,7 +445,7 @@ namespace ESDImageProcessor
             }
             return data;
         }
-        public byte[] GetThumbnailData(string imagePath, int nImageInx, int nThumbsize,ref bool thumbLocal, ref ManualResetEvent updateEvent, DoImageUpdateCallback imageUpdateCallback)
+        public byte[] GetThumbnailData(string imagePath, int nImageInx, int nThumbsize,ref bool isUpdatingRequired, ref ManualResetEvent updateEvent, DoImageUpdateCallback imageUpdateCallback)
         {
             byte[] data = null;
             // A user-folder path is mapped to the app folder before any lookup, because collection
@@ -470,7 +470,7 @@ namespace ESDImageProcessor
             if (!LoadThumbImageLaxFile(thumbCollectFile, nImageInx, nThumbsize, ref data))
             {
                 bool isExtraImage = false;
-                thumbLocal = true;
+                isUpdatingRequired = true;
                 
                 if (!downloadQueueList.ContainsKey(thumbCollectFile))
                 {
@@ -547,7 +547,7 @@ namespace ESDImageProcessor
             return data;
         }
 
-        public byte[] GetThumbnailData(string imagePath, int nImageInx, int nThumbsize, ref bool thumbLocal, DoImageUpdateCallback imageUpdateCallback)
+        public byte[] GetThumbnailData(string imagePath, int nImageInx, int nThumbsize, ref bool isUpdatingRequired, DoImageUpdateCallback imageUpdateCallback)
         {
             byte[] data = null;
             if ((data = GetThumbnailDataFromLaxAex(imagePath, nImageInx)) != null)
@@ -559,7 +559,7 @@ namespace ESDImageProcessor
             if (!LoadThumbImageLaxFile(thumbCollectFile, nImageInx, nThumbsize, ref data))
             {
                 bool isExtraImage = false;
-                thumbLocal = true;
+                isUpdatingRequired = true;
 
                 if (!downloadQueue2List.ContainsKey(thumbCollectFile))
                 {
@@ -611,14 +611,14 @@ namespace ESDImageProcessor
             return data;
         }
 
-        public byte[] GetThumbnailData(string imagePath, int nImageInx, int nThumbsize, ref bool thumbLocal, ref ManualResetEvent updateEvent)
+        public byte[] GetThumbnailData(string imagePath, int nImageInx, int nThumbsize, ref bool isUpdatingRequired, ref ManualResetEvent updateEvent)
         {
             byte[] data = null;
             string thumbCollectFile = GetThumbnailCollectionFileName(imagePath, nImageInx);
             if (!LoadThumbImageLaxFile(thumbCollectFile, nImageInx, nThumbsize, ref data))
             {
                 bool isExtraImage = false;
-                thumbLocal = true;
+                isUpdatingRequired = true;
                 if (!downloadQueueList.ContainsKey(thumbCollectFile))
                 {
                     lock (imgLibLock)
@@ -698,20 +698,20 @@ namespace ESDImageProcessor
                 }
 
                 int offset = nImgInx - nImgInxOffset;
-                uint ofset196 = 0;
+                uint offset196 = 0;
                 FileStream inFile = null;
                 BinaryReader bReader = null;
 
                 try
                 {
-                    ofset196 = imgLibDict[lxaFile][offset].offset196;
-                    if (ofset196 > 0)
+                    offset196 = imgLibDict[lxaFile][offset].offset196;
+                    if (offset196 > 0)
                     {
                         inFile = new FileStream(lxaFile,
                                                       FileMode.Open,
                                                       FileAccess.Read,
                                                       FileShare.Read);
-                        inFile.Seek(ofset196, SeekOrigin.Begin);
+                        inFile.Seek(offset196, SeekOrigin.Begin);
                         bReader = new BinaryReader(inFile);
                         uint standWidth = bReader.ReadUInt32();
                         int mode = (int)bReader.ReadUInt32();
@@ -900,22 +900,22 @@ namespace ESDImageProcessor
             localFile = userFolder + localFile;
             // first check thumb 128/256 .jpg file
             string fileExtName = Path.GetExtension(localFile);
-            string thumb128name = string.Empty;
+            string sizedThumbName = string.Empty;
             // nThumbsize 0 maps to the 128 file and 1 to the 256 file. For 2 no sized name is
             // built, and the plain ".thumb.jpg" is returned as it is.
             if (nThumbsize == 0)
             {
                 // Example: "<userFolder>\Lib\rose.png" becomes
                 // "<userFolder>\Lib\rose.thumb-128.jpg".
-                thumb128name = localFile.Replace(fileExtName, ".thumb-128.jpg");
+                sizedThumbName = localFile.Replace(fileExtName, ".thumb-128.jpg");
             }
             if (nThumbsize == 1)
             {
-                thumb128name = localFile.Replace(fileExtName, ".thumb-256.jpg");
+                sizedThumbName = localFile.Replace(fileExtName, ".thumb-256.jpg");
             }
-            if (!string.IsNullOrEmpty(thumb128name) && File.Exists(thumb128name))
+            if (!string.IsNullOrEmpty(sizedThumbName) && File.Exists(sizedThumbName))
             {
-                data = ReadImageFromFile(thumb128name);
+                data = ReadImageFromFile(sizedThumbName);
                 if (data != null)
                 {
                     return true;
@@ -933,7 +933,7 @@ namespace ESDImageProcessor
                 else
                 {
                     // generated smaller one
-                    data = GeneratedThumbFromFile(fileToCheck, thumb128name, nThumbsize);
+                    data = GeneratedThumbFromFile(fileToCheck, sizedThumbName, nThumbsize);
                 }
                 if (data != null)
                 {
@@ -1248,7 +1248,7 @@ namespace ESDImageProcessor
             return returnData;
         }
 
-        private byte[] GeneratedThumbFromFile(string imageName, string thumbIamge, int nThumbsize)
+        private byte[] GeneratedThumbFromFile(string imageName, string thumbImage, int nThumbsize)
         {
             byte[] returnData = null;
             // Scale factor: 0.25 for size 0 and 0.5 otherwise. An 800x600 source gives 200x150 or
@@ -1271,16 +1271,16 @@ namespace ESDImageProcessor
 
                 // Checked again under fileWriteObject so only one thread creates the cached file.
                 // Writing failures are only reported, and the generated bytes are still returned.
-                if (!File.Exists(thumbIamge))
+                if (!File.Exists(thumbImage))
                 {
                     lock (fileWriteObject)
                     {
-                        if (!File.Exists(thumbIamge))
+                        if (!File.Exists(thumbImage))
                         {
                             FileStream outMs = null;
                             try
                             {
-                                outMs = new FileStream(thumbIamge,
+                                outMs = new FileStream(thumbImage,
                                                           FileMode.Create,
                                                           FileAccess.Write);
                                 outMs.Write(returnData, 0, returnData.Length);
@@ -1332,7 +1332,7 @@ namespace ESDImageProcessor
                 inStream = new MemoryStream(imageData);
                 byte[] block = new byte[2000];
                 int read;
-                while ((read = inStream.Read(block, 0, 2000)) > 0)
+                while ((read = inStream.Read(block, 0, block.Length)) > 0)
                 {
                     decompressionStream.Write(block, 0, read);
                 }
@@ -1382,7 +1382,7 @@ namespace ESDImageProcessor
                 if (extName != ".lax")
                 {
                     localPath = laxFullPath.Replace(".lax", "");
-                    localPath = Path.GetDirectoryName(localPath) + ".lax"; ;
+                    localPath = Path.GetDirectoryName(localPath) + ".lax";
                 }
                 else
                 {
@@ -1401,7 +1401,7 @@ namespace ESDImageProcessor
                 }
                 UInt32 offset = imgLibDict[localPath][laxIndex - 1].offsetImage;
                 FileStream inFile = null;
-                BinaryReader outReader = null;
+                BinaryReader inReader = null;
                 FileStream outMs = null;
                 try
                 {
@@ -1410,19 +1410,19 @@ namespace ESDImageProcessor
                                                   FileAccess.Read,
                                                   FileShare.Read);
                     inFile.Seek(offset, SeekOrigin.Begin);
-                    outReader = new BinaryReader(inFile);
+                    inReader = new BinaryReader(inFile);
                     // A full-image record is four Int32 values: length, flag, mode, original
                     // length. length counts the last three but not itself, so the payload is
                     // length - 12. Example: length 1012 gives 1000 bytes.
-                    int length = outReader.ReadInt32();
+                    int length = inReader.ReadInt32();
                     //read flag
-                    outReader.ReadInt32();
+                    inReader.ReadInt32();
 
-                    int mode = outReader.ReadInt32();
-                    int orgLength = outReader.ReadInt32();
+                    int mode = inReader.ReadInt32();
+                    int orgLength = inReader.ReadInt32();
                     int nsize = length - 4 - 4 - 4;
                     Byte[] imageData = new Byte[nsize];
-                    outReader.Read(imageData, 0, nsize);
+                    inReader.Read(imageData, 0, nsize);
                     switch (mode)
                     {
                         case (int)ImageMode.ORG:
@@ -1458,9 +1458,9 @@ namespace ESDImageProcessor
                     {
                         outMs.Close();
                     }
-                    if (outReader != null)
+                    if (inReader != null)
                     {
-                        outReader.Close();
+                        inReader.Close();
                     }
                     if (inFile != null)
                     {
@@ -1480,7 +1480,7 @@ namespace ESDImageProcessor
                 localFile = userFolder + localFile;
                 FileStream outMs = null;
                 FileStream inFile = null;
-                BinaryReader outReader = null;
+                BinaryReader inReader = null;
                 try
                 {
                     if (File.Exists(localFile + ".zip"))
@@ -1489,9 +1489,9 @@ namespace ESDImageProcessor
                                                               FileMode.Open,
                                                               FileAccess.Read,
                                                               FileShare.Read);
-                        outReader = new BinaryReader(inFile);
+                        inReader = new BinaryReader(inFile);
                         Byte[] imageData = new Byte[inFile.Length];
-                        outReader.Read(imageData, 0, (int)inFile.Length);
+                        inReader.Read(imageData, 0, (int)inFile.Length);
 
                         outMs = new FileStream(sDestin,
                                                FileMode.Create);
@@ -1513,9 +1513,9 @@ namespace ESDImageProcessor
                     {
                         outMs.Close();
                     }
-                    if (outReader != null)
+                    if (inReader != null)
                     {
-                        outReader.Close();
+                        inReader.Close();
                     }
                     if (inFile != null)
                     {
