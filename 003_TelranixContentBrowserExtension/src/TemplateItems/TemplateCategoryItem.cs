@@ -73,7 +73,6 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
         {
             FileStream fs = null;
             BinaryReader br = null;
-            UTF8Encoding encoder = new UTF8Encoding();
             try
             {
                 fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
