@@ -81,7 +81,6 @@ namespace Telranix.ContentBrowser.Extension
         {
             FileStream fileStream = null;
             BinaryReader reader = null;
-            UTF8Encoding UTF8 = new UTF8Encoding();
             try
             {
                 // The file is a run of records: Int32 total length len, Int32 key length k, then k
@@ -136,7 +135,7 @@ namespace Telranix.ContentBrowser.Extension
                 {
                     // Stays true unless this node finds its own index, in which case its children
                     // are not visited.
-                    bool iterChildrenctrl = true;
+                    bool visitChildren = true;
                     // The root node, whose Path equals basepath, fills the static dictionaries
                     // from the packed file; the root itself gets no index, and its children then
                     // look up their own entries.
@@ -151,15 +150,15 @@ namespace Telranix.ContentBrowser.Extension
                         // Pack indexes are loaded only under the "layouts\en-us" tree.
                         if (basepath.ToLower().Contains("layouts\\en-us"))
                         {
-                            foreach (KeyValuePair<string, string> kro in cardPackDict)
+                            foreach (KeyValuePair<string, string> cardPack in cardPackDict)
                             {
-                                string indexcardpackpath = kro.Value + "\\ContentTree_index.dat";
+                                string indexcardpackpath = cardPack.Value + "\\ContentTree_index.dat";
                                 if (File.Exists(indexcardpackpath))
                                 {
                                     Dictionary<string, byte[]> tempDict = new Dictionary<string, byte[]>();
                                     LoadIndexFileToMemory(tempDict, indexcardpackpath);
 
-                                    cardPackSearchIndexDictList[kro.Key] = tempDict;
+                                    cardPackSearchIndexDictList[cardPack.Key] = tempDict;
                                 }
                             }
                         }
@@ -184,18 +183,18 @@ namespace Telranix.ContentBrowser.Extension
                             se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
                             searchIndex.LoadBinary(searchIndexDict[indexrelativepath]);
                             _searchIndexList.Add(searchIndex);
-                            iterChildrenctrl = false;
+                            visitChildren = false;
                         }
                         if (basepath.ToLower().Contains("layouts\\en-us"))
                         {
-                            foreach (KeyValuePair<string, string> kro in cardPackDict)
+                            foreach (KeyValuePair<string, string> cardPack in cardPackDict)
                             {
                                 // Each pack with an entry under the same relative key adds one
                                 // more index to this node.
-                                if (cardPackSearchIndexDictList.ContainsKey(kro.Key) && cardPackSearchIndexDictList[kro.Key].Count > 0 && cardPackSearchIndexDictList[kro.Key].ContainsKey(indexrelativepath))
+                                if (cardPackSearchIndexDictList.ContainsKey(cardPack.Key) && cardPackSearchIndexDictList[cardPack.Key].Count > 0 && cardPackSearchIndexDictList[cardPack.Key].ContainsKey(indexrelativepath))
                                 {
                                     se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
-                                    searchIndex.LoadBinary(cardPackSearchIndexDictList[kro.Key][indexrelativepath]);
+                                    searchIndex.LoadBinary(cardPackSearchIndexDictList[cardPack.Key][indexrelativepath]);
                                     _searchIndexList.Add(searchIndex);
                                 }
                             }
@@ -203,7 +202,7 @@ namespace Telranix.ContentBrowser.Extension
                     }
                     // Nodes without their own entry pass the load on to every child, so the whole
                     // subtree is covered from the root.
-                    if (iterChildrenctrl)
+                    if (visitChildren)
                     {
                         foreach (DiskCategoryItem ci in CategoryChildren)
                         {
@@ -328,15 +327,15 @@ namespace Telranix.ContentBrowser.Extension
                                 // Pack dictionaries are loaded only while none exist yet.
                                 if (basepath.ToLower().Contains("layouts\\en-us") && cardPackSearchIndexDictList.Count == 0)
                                 {
-                                    foreach (KeyValuePair<string, string> kro in cardPackDict)
+                                    foreach (KeyValuePair<string, string> cardPack in cardPackDict)
                                     {
-                                        string indexcardpackpath = kro.Value + "\\ContentTree_index.dat";
+                                        string indexcardpackpath = cardPack.Value + "\\ContentTree_index.dat";
                                         if (File.Exists(indexcardpackpath))
                                         {
                                             Dictionary<string, byte[]> tempDict = new Dictionary<string, byte[]>();
                                             LoadIndexFileToMemory(tempDict, indexcardpackpath);
 
-                                            cardPackSearchIndexDictList[kro.Key] = tempDict;
+                                            cardPackSearchIndexDictList[cardPack.Key] = tempDict;
                                         }
                                     }
                                 }
@@ -358,12 +357,12 @@ namespace Telranix.ContentBrowser.Extension
                                 }
                                 if (basepath.ToLower().Contains("layouts\\en-us"))
                                 {
-                                    foreach (KeyValuePair<string, string> kro in cardPackDict)
+                                    foreach (KeyValuePair<string, string> cardPack in cardPackDict)
                                     {
-                                        if (cardPackSearchIndexDictList.ContainsKey(kro.Key) && cardPackSearchIndexDictList[kro.Key].Count > 0 && cardPackSearchIndexDictList[kro.Key].ContainsKey(indexrelativepath))
+                                        if (cardPackSearchIndexDictList.ContainsKey(cardPack.Key) && cardPackSearchIndexDictList[cardPack.Key].Count > 0 && cardPackSearchIndexDictList[cardPack.Key].ContainsKey(indexrelativepath))
                                         {
                                             se_SearchIndex<se_SearchItemIntId> searchIndex = new se_SearchIndex<se_SearchItemIntId>();
-                                            searchIndex.LoadBinary(cardPackSearchIndexDictList[kro.Key][indexrelativepath]);
+                                            searchIndex.LoadBinary(cardPackSearchIndexDictList[cardPack.Key][indexrelativepath]);
                                             _searchIndexList.Add(searchIndex);
                                         }
                                     }
@@ -507,8 +506,8 @@ namespace Telranix.ContentBrowser.Extension
         {
             if (_searchIndexList.Count == 0)
             {
-                AsynLoadSearchIndexDelegate userInterfaceDelegate = new AsynLoadSearchIndexDelegate(AsynLoadSearchIndexThread);
-                userInterfaceDelegate.BeginInvoke(this, new AsyncCallback(AsynLoadSearchIndexThread_Completed), null);
+                AsynLoadSearchIndexDelegate loadDelegate = new AsynLoadSearchIndexDelegate(AsynLoadSearchIndexThread);
+                loadDelegate.BeginInvoke(this, new AsyncCallback(AsynLoadSearchIndexThread_Completed), null);
             }
         }
 
@@ -523,10 +522,10 @@ namespace Telranix.ContentBrowser.Extension
         private void AsynLoadSearchIndexThread_Completed(IAsyncResult iar)
         {
             AsyncResult asyncResult = iar as AsyncResult;
-            AsynLoadSearchIndexDelegate firstDelegate = asyncResult.AsyncDelegate as AsynLoadSearchIndexDelegate;
+            AsynLoadSearchIndexDelegate loadDelegate = asyncResult.AsyncDelegate as AsynLoadSearchIndexDelegate;
             try
             {
-                firstDelegate.EndInvoke(iar);
+                loadDelegate.EndInvoke(iar);
             }
             catch (Exception)
             {
@@ -620,9 +619,9 @@ namespace Telranix.ContentBrowser.Extension
             // XPath to the matching node, e.g. parent "/" and element "category" named "Cards"
             // give "//category[@name="Cards"]", and a child named "Birthday" then appends
             // "/category[@name="Birthday"]".
-            string Path = xParentPath + "/" + elem.Name + "[@name=\"" + elem.Attributes["name"].Value + "\"]";
+            string xPath = xParentPath + "/" + elem.Name + "[@name=\"" + elem.Attributes["name"].Value + "\"]";
             //如果xmldocument中不存在匹配选择节点，则直接插入新节点, 可以复用父节点。
-            XmlNode foundNode = doc.SelectSingleNode(Path);
+            XmlNode foundNode = doc.SelectSingleNode(xPath);
             // No match: the whole pack subtree is imported and each selected contentfile element
             // is tagged with the pack key.
             if (foundNode == null)
@@ -631,9 +630,9 @@ namespace Telranix.ContentBrowser.Extension
                 XmlNodeList indexnodelist = appendNode.SelectNodes("//contentfile");
                 foreach (XmlNode indexnode in indexnodelist)
                 {
-                    XmlAttribute XmlAttributer = doc.CreateAttribute("CardPackID");
-                    XmlAttributer.Value = cardPackID;
-                    indexnode.Attributes.Append(XmlAttributer);
+                    XmlAttribute cardPackAttribute = doc.CreateAttribute("CardPackID");
+                    cardPackAttribute.Value = cardPackID;
+                    indexnode.Attributes.Append(cardPackAttribute);
                 }
                 // A top-level pack node goes directly under the main document element.
                 if (xParentPath == "/")
@@ -658,9 +657,9 @@ namespace Telranix.ContentBrowser.Extension
                     foreach (XmlElement chelem in elem.ChildNodes)
                     {
                         XmlNode importednode = doc.ImportNode(chelem, true);
-                        XmlAttribute XmlAttributer = doc.CreateAttribute("CardPackID");
-                        XmlAttributer.Value = cardPackID;
-                        importednode.Attributes.Append(XmlAttributer);
+                        XmlAttribute cardPackAttribute = doc.CreateAttribute("CardPackID");
+                        cardPackAttribute.Value = cardPackID;
+                        importednode.Attributes.Append(cardPackAttribute);
                         foundNode.AppendChild(importednode);
                     }
                 }
@@ -671,7 +670,7 @@ namespace Telranix.ContentBrowser.Extension
                     {
                         // A matching non-leaf category is merged child by child using the XPath
                         // built above as the parent path.
-                        AppendCategoryNode(chelem, doc, Path, cardPackID);
+                        AppendCategoryNode(chelem, doc, xPath, cardPackID);
                     }
                 }
             }
@@ -730,9 +729,9 @@ namespace Telranix.ContentBrowser.Extension
         /// <summary>
         /// Hook applied to each category name as it is read from the XML.
         /// </summary>
-        protected virtual string FormatCategoryName(string orginalName)
+        protected virtual string FormatCategoryName(string originalName)
         {
-            return orginalName;
+            return originalName;
         }
 
         /// <summary>
@@ -807,7 +806,7 @@ namespace Telranix.ContentBrowser.Extension
                         item.ContentPath = idString == "0" ? cate.Path : System.IO.Path.Combine(cardPackDict[idString], path.Value);
                         item.IsESDVersion = false;
                         item.ContentIndex = contentindexDict[idString];
-                        item.IsBlankTemplate = cate.Path.ToLower().Contains("- blanks") ? true : false;
+                        item.IsBlankTemplate = cate.Path.ToLower().Contains("- blanks");
                         cate.ContentChildren.Add(item);
                         contentindexDict[idString] = contentindexDict[idString] + 1;
 
@@ -914,7 +913,7 @@ namespace Telranix.ContentBrowser.Extension
         /// Leaf nodes look up their items' own paths; nodes with content do not recurse, so only
         /// leaves are checked.
         /// </summary>
-        private void MarkFavoriteFlag(Dictionary<string, List<int>> favorateMap)
+        private void MarkFavoriteFlag(Dictionary<string, List<int>> favoriteMap)
         {
             if (ContentChildren.Count > 0)
             {
@@ -923,7 +922,7 @@ namespace Telranix.ContentBrowser.Extension
                 // saved under its own path hold its ContentIndex.
                 foreach (DiskContentItem item in ContentChildren)
                 {
-                    if (favorateMap.ContainsKey(item.ContentPath) && favorateMap[item.ContentPath].Contains(item.ContentIndex))
+                    if (favoriteMap.ContainsKey(item.ContentPath) && favoriteMap[item.ContentPath].Contains(item.ContentIndex))
                     {
                         item.IsFavorite = true;
                     }
@@ -933,7 +932,7 @@ namespace Telranix.ContentBrowser.Extension
             {
                 foreach (DiskCategoryItem cate in CategoryChildren)
                 {
-                    cate.MarkFavoriteFlag(favorateMap);
+                    cate.MarkFavoriteFlag(favoriteMap);
                 }
             }
         }

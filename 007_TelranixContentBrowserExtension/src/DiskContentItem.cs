@@ -164,17 +164,17 @@ namespace Telranix.ContentBrowser.Extension
                 Byte[] data = null;
                 if (IsESDVersion)
                 {
-                    Boolean Flag = false;
+                    Boolean isUpdatingRequired = false;
                     // Drops the archive extension and appends Name as a subfolder: "dir\pack.aex"
                     // with Name "a" becomes "dir\pack." after ChangeExtension, "dir\pack" after
                     // TrimEnd, then "dir\pack\a".
-                    string real_path = System.IO.Path.ChangeExtension(this.ContentPath, "").TrimEnd(new[] { '.' }) + "\\" + this.Name;
+                    string realPath = System.IO.Path.ChangeExtension(this.ContentPath, "").TrimEnd(new[] { '.' }) + "\\" + this.Name;
 
                     ESDImgProcessor esdProcessor = new ESDImgProcessor();
-                    // A true Flag means the image is not available yet; ThumbnailUpdate is handed
-                    // over as the callback, and updateEvent may be assigned here.
-                    data = esdProcessor.GetThumbnailData(real_path, this.ContentIndex, idx, ref Flag, ref this.updateEvent, ThumbnailUpdate);
-                    this.IsThumbnailReady = !Flag;
+                    // A true isUpdatingRequired means the image is not available yet; ThumbnailUpdate
+                    // is handed over as the callback, and updateEvent may be assigned here.
+                    data = esdProcessor.GetThumbnailData(realPath, this.ContentIndex, idx, ref isUpdatingRequired, ref this.updateEvent, ThumbnailUpdate);
+                    this.IsThumbnailReady = !isUpdatingRequired;
                 }
                 else
                 {
@@ -426,8 +426,8 @@ namespace Telranix.ContentBrowser.Extension
             try
             {
                 var imageProcessor = new ESDImgProcessor();
-                string real_path = System.IO.Path.ChangeExtension(this.ContentPath, "").TrimEnd(new[] { '.' }) + "\\" + this.Name;
-                var data = imageProcessor.DownloadThumbnailData(real_path, this.ContentIndex, this.thumbnailSizeIndex);
+                string realPath = System.IO.Path.ChangeExtension(this.ContentPath, "").TrimEnd(new[] { '.' }) + "\\" + this.Name;
+                var data = imageProcessor.DownloadThumbnailData(realPath, this.ContentIndex, this.thumbnailSizeIndex);
                 if (data != null && data.Length > 0)
                 {
                     Dictionary<int, ImageSource> dictImgSrc = null;

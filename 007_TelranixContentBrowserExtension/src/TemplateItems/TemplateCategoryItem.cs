@@ -26,15 +26,15 @@ namespace Telranix.ContentBrowser.Extension.TemplateItems
 
         #region TemplateCategoryItem的相关扩展代码
 		
-        protected override string FormatCategoryName(string orginalName)
+        protected override string FormatCategoryName(string originalName)
         {
             // A name whose first pair repeats loses it, e.g. "0101 Cards" becomes "01 Cards".
-            if (orginalName.Length >= 4 && orginalName[0] == orginalName[2] && orginalName[1] == orginalName[3])
+            if (originalName.Length >= 4 && originalName[0] == originalName[2] && originalName[1] == originalName[3])
             {
-                return orginalName.Remove(0, 2);
+                return originalName.Remove(0, 2);
             }
 
-            return orginalName;
+            return originalName;
         }
 		
         #endregion
