@@ -38,7 +38,7 @@ namespace PAShell
         {
             if (!m_colorWin.IsLoaded)
             {
-                m_colorWin.Left = this.Left + this.Width - 300;
+                m_colorWin.Left = this.Left + this.Width - m_colorWin.Width;
                 m_colorWin.Top = this.Top + 500;
             }
 

@@ -41,7 +41,7 @@ namespace PAShell.Helper
 
                 // Set before the query so that a failed CreateDC, or an exception, still leaves 96
                 // cached.
-                _dpi = 96; //Default to 96
+                _dpi = WPFDPI; //Default to 96
                 IntPtr hdc = IntPtr.Zero;
                 try
                 {
@@ -53,7 +53,7 @@ namespace PAShell.Helper
                         // from dividing by zero. Only the horizontal DPI is read and is used for
                         // both axes.
                         if (_dpi == 0)
-                            _dpi = 96;
+                            _dpi = WPFDPI;
                     }
                 }
                 catch (Exception)

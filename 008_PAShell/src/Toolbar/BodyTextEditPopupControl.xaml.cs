@@ -96,8 +96,8 @@ namespace PAShell.Toolbar
             // body-text-specific set and the vertical list gets all values.
             using (new PAShell.Commands.AutoPauseCommand())
             {
-                List_HoriAlign.ItemsSource = (IEnumerable)PAShell.Helper.HorizontalAlignmentUIElementCollection.BodyTextAlignments;
-                List_VertAlign.ItemsSource = (IEnumerable)PAShell.Helper.VerticalAlignmentUIElementCollection.All;
+                List_HoriAlign.ItemsSource = PAShell.Helper.HorizontalAlignmentUIElementCollection.BodyTextAlignments;
+                List_VertAlign.ItemsSource = PAShell.Helper.VerticalAlignmentUIElementCollection.All;
             }
         }
 

@@ -243,7 +243,7 @@ namespace PAShell.Feature.Menu
             menu.Items.Add(new Separator());
 
             MenuItem designerMenu = new MenuItem();
-            designerMenu.Header = (string)App.StrDict["strDesingerMenu"];
+            designerMenu.Header = App.StrDict["strDesingerMenu"];
             designerMenu.Foreground = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Blue);
             menu.Items.Add(designerMenu);
 
@@ -253,7 +253,7 @@ namespace PAShell.Feature.Menu
             if (type != SelectionType.Multiple)
             {
                 MenuItem activeMenu = new MenuItem();
-                activeMenu.Header = (string)App.StrDict["strActivePhotoFrame"];
+                activeMenu.Header = App.StrDict["strActivePhotoFrame"];
                 activeMenu.Command = EditCommands.PhotoFrameActivateCommand;
                 activeMenu.IsCheckable = true;
                 // The checked state is read once, when the menu is built, and is not refreshed on
@@ -292,10 +292,10 @@ namespace PAShell.Feature.Menu
             // If no Insert > Graphic submenu is found, the menu is left unchanged.
             if (graphicMenu != null)
             {
-                MenuItem fromBonusLibartMenu = new MenuItem();
-                fromBonusLibartMenu.Header = "From Bonus Library...";
-                fromBonusLibartMenu.Command = InsertCommands.InsertGraphicFromLargeLibraryCommand;
-                graphicMenu.Items.Add(fromBonusLibartMenu);
+                MenuItem fromBonusLibraryMenu = new MenuItem();
+                fromBonusLibraryMenu.Header = "From Bonus Library...";
+                fromBonusLibraryMenu.Command = InsertCommands.InsertGraphicFromLargeLibraryCommand;
+                graphicMenu.Items.Add(fromBonusLibraryMenu);
             }
         }
     }

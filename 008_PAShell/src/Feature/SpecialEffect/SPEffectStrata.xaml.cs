@@ -165,7 +165,7 @@ namespace PAShell.Feature.SpecialEffect
                 SpecialEffectChanged();
         }
 
-        public void SetSpecialEffect(MonetData.ObjectProperty.PropertyStruct.CustomSpecialEffect sepcialEffect)
+        public void SetSpecialEffect(MonetData.ObjectProperty.PropertyStruct.CustomSpecialEffect specialEffect)
         {
             CustomSpecialEffectVarDesc strataType = new CustomSpecialEffectVarDesc();
             CustomSpecialEffectVarDesc strata = new CustomSpecialEffectVarDesc();
@@ -173,7 +173,7 @@ namespace PAShell.Feature.SpecialEffect
             CustomSpecialEffectVarDesc directionStyle = new CustomSpecialEffectVarDesc();
             // TransferToStrataDesc fills the four descriptors from the stored effect. Their
             // IdentifyID values become the slider positions and toggle states below.
-            MonetEngine.Controller.CustomizeSpecialEffectController.TransferToStrataDesc(sepcialEffect, ref strataType, ref strata, ref letterStyle, ref directionStyle);
+            MonetEngine.Controller.CustomizeSpecialEffectController.TransferToStrataDesc(specialEffect, ref strataType, ref strata, ref letterStyle, ref directionStyle);
 
             // Handlers are detached so that loading a stored effect neither re-applies it nor
             // raises SpecialEffectChanged.
@@ -182,8 +182,8 @@ namespace PAShell.Feature.SpecialEffect
             Slider_Strata.Value = strata.IdentifyID;
             // Inverse of the toggle mapping in ApplySpecialEffect: ID 0 checks the toggle, and any
             // other ID unchecks it.
-            Button_Letter.IsChecked = (letterStyle.IdentifyID == 0) ? true : false;
-            Button_Direction.IsChecked = (directionStyle.IdentifyID == 0) ? true : false ;
+            Button_Letter.IsChecked = letterStyle.IdentifyID == 0;
+            Button_Direction.IsChecked = directionStyle.IdentifyID == 0;
             RegisterEventHandlers();
         }
     }

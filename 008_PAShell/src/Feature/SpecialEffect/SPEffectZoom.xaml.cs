@@ -149,7 +149,7 @@ namespace PAShell.Feature.SpecialEffect
                 SpecialEffectChanged();
         }
 
-        public void SetSpecialEffect(MonetData.ObjectProperty.PropertyStruct.CustomSpecialEffect sepcialEffect)
+        public void SetSpecialEffect(MonetData.ObjectProperty.PropertyStruct.CustomSpecialEffect specialEffect)
         {
             CustomSpecialEffectVarDesc zoomType = new CustomSpecialEffectVarDesc();
             CustomSpecialEffectVarDesc zoomSegment = new CustomSpecialEffectVarDesc();
@@ -158,7 +158,7 @@ namespace PAShell.Feature.SpecialEffect
             // TransferToZoomDesc fills the four descriptors from the stored effect. Their
             // IdentifyID values are then used as control positions, the reverse of the indexing in
             // ApplySpecialEffect.
-            MonetEngine.Controller.CustomizeSpecialEffectController.TransferToZoomDesc(sepcialEffect, ref zoomType, ref zoomSegment, ref zoomDirection, ref zoomDepth);
+            MonetEngine.Controller.CustomizeSpecialEffectController.TransferToZoomDesc(specialEffect, ref zoomType, ref zoomSegment, ref zoomDirection, ref zoomDepth);
 
             // Slider handlers are detached while the controls are moved, so these assignments
             // neither re-apply the effect nor raise SpecialEffectChanged.

@@ -36,7 +36,7 @@ namespace PAShell.Feature.SpellCheck
             if (!state.HasValue)
                 return false;
             else
-                return (bool)this._checkBox.IsChecked;
+                return state.Value;
         }
 
         public void BindClickEvent(EventHandler handler)
