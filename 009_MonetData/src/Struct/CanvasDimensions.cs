@@ -22,14 +22,14 @@ namespace MonetData.Struct
         /// </summary>
         public CanvasDimensions Clone()
         {
-            CanvasDimensions tmp = new CanvasDimensions();
-            tmp.Width = Width;
-            tmp.Height = Height;
-            tmp.LeftMargin = LeftMargin;
-            tmp.RightMargin = RightMargin;
-            tmp.TopMargin = TopMargin;
-            tmp.BottomMargin = BottomMargin;
-            return tmp;
+            CanvasDimensions copy = new CanvasDimensions();
+            copy.Width = Width;
+            copy.Height = Height;
+            copy.LeftMargin = LeftMargin;
+            copy.RightMargin = RightMargin;
+            copy.TopMargin = TopMargin;
+            copy.BottomMargin = BottomMargin;
+            return copy;
         }
 
         /// <summary>

@@ -18,19 +18,19 @@ namespace MonetData.Struct
         /// </summary>
         public FaceDimensions Clone()
         {
-            FaceDimensions tmp = new FaceDimensions();
-            tmp.canvasProps = canvasProps.Clone();
-            tmp.ItemWidth = ItemWidth;
-            tmp.ItemHeight = ItemHeight;
-            tmp.HorizontalSpacing = HorizontalSpacing;
-            tmp.VerticalSpacing = VerticalSpacing;
-            tmp.ItemsAcross = ItemsAcross;
-            tmp.ItemsDown = ItemsDown;
-            tmp.DocumentWasEditable = DocumentWasEditable;
-            tmp.RegularFaces = RegularFaces;
-            tmp.NumPerCanvas = NumPerCanvas;
+            FaceDimensions copy = new FaceDimensions();
+            copy.canvasProps = canvasProps.Clone();
+            copy.ItemWidth = ItemWidth;
+            copy.ItemHeight = ItemHeight;
+            copy.HorizontalSpacing = HorizontalSpacing;
+            copy.VerticalSpacing = VerticalSpacing;
+            copy.ItemsAcross = ItemsAcross;
+            copy.ItemsDown = ItemsDown;
+            copy.DocumentWasEditable = DocumentWasEditable;
+            copy.RegularFaces = RegularFaces;
+            copy.NumPerCanvas = NumPerCanvas;
 
-            return tmp;
+            return copy;
         }
 
         /// <summary>

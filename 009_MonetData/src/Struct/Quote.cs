@@ -34,7 +34,7 @@ namespace MonetData.Struct
             get
             {
                 // Snapshot array; later changes to the quote do not alter it.
-                return m_sectionDic.Keys.ToArray<QuotePositionType>();
+                return m_sectionDic.Keys.ToArray();
             }
         }
 
