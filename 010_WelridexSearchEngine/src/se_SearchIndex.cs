@@ -244,26 +244,26 @@ namespace Welridex.SearchEngine
                     {
                         // Applies the same quote repair used on the whole expression, here to the
                         // unquoted text of this alternative.
-                        string[] phraseInQuote1 = phraseOrTerm.Split(new string[] { "' '" }, StringSplitOptions.None);
-                        if (phraseInQuote1.Length > 1)
+                        string[] termPhrasesInQuote = phraseOrTerm.Split(new string[] { "' '" }, StringSplitOptions.None);
+                        if (termPhrasesInQuote.Length > 1)
                         {
-                            for (int i = 0; i < phraseInQuote1.Length; i++)
+                            for (int i = 0; i < termPhrasesInQuote.Length; i++)
                             {
                                 if (i == 0)
                                 {
-                                    phraseInQuote1[i] = phraseInQuote1[i] + "'";
+                                    termPhrasesInQuote[i] = termPhrasesInQuote[i] + "'";
                                 }
-                                else if (i == (phraseInQuote1.Length - 1))
+                                else if (i == (termPhrasesInQuote.Length - 1))
                                 {
-                                    phraseInQuote1[i] = "'" + phraseInQuote1[i];
+                                    termPhrasesInQuote[i] = "'" + termPhrasesInQuote[i];
                                 }
                                 else
                                 {
-                                    phraseInQuote1[i] = "'" + phraseInQuote1[i] + "'";
+                                    termPhrasesInQuote[i] = "'" + termPhrasesInQuote[i] + "'";
                                 }
                             }
                         }
-                        foreach (string quotedPhrase in phraseInQuote1)
+                        foreach (string quotedPhrase in termPhrasesInQuote)
                         {
                             // don't take any empty characters
                             if (String.IsNullOrEmpty(quotedPhrase))

@@ -69,8 +69,7 @@ namespace Welridex.SearchEngine
         public int GetPositionIndex(int iPosition)
         {
             // Returns the list index when the position is found, and a negative number otherwise.
-            int iResult = m_TermPositions.BinarySearch(iPosition);
-            return iResult;
+            return m_TermPositions.BinarySearch(iPosition);
         }
 
         public bool ContainsPosition(int iPosition)
@@ -99,8 +98,7 @@ namespace Welridex.SearchEngine
             m_TermPositions = new List<int>(termCount);
             while (termCount-- > 0)
             {
-                int iPos = reader.ReadInt32();
-                m_TermPositions.Add(iPos);
+                m_TermPositions.Add(reader.ReadInt32());
             }
         }
 

@@ -59,8 +59,7 @@ namespace Welridex.SearchEngine
 
         public override int GetHashCode()
         {
-            int iHash = m_Id.GetHashCode();
-            return iHash;
+            return m_Id.GetHashCode();
         }
     }
 }

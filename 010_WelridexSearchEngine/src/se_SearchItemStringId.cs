@@ -61,8 +61,7 @@ namespace Welridex.SearchEngine
         {
             // Hashes without case, as Equals compares, so ids that differ only in case find the
             // same dictionary entry.
-            int iHash = StringComparer.CurrentCultureIgnoreCase.GetHashCode(m_Id);
-            return iHash;
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(m_Id);
         }
     }
 }

@@ -50,8 +50,7 @@ namespace Welridex.SearchEngine
         // It may not specifically check for <,== or >, so that determines what the sort order needs to be
         public int CompareTo(se_SearchKeywordEntry<T> rhs)
         {
-            int iDiff = string.Compare(m_strKeyword, rhs.m_strKeyword, true);
-            return iDiff;
+            return string.Compare(m_strKeyword, rhs.m_strKeyword, true);
         }
 
         public string Keyword
@@ -82,8 +81,7 @@ namespace Welridex.SearchEngine
         public override int GetHashCode()
         {
             // Hashes the stored lower-case keyword, so entries built from dog and DOG hash alike.
-            int iHash = m_strKeyword.GetHashCode();
-            return iHash;
+            return m_strKeyword.GetHashCode();
         }
 
         //
@@ -94,8 +92,7 @@ namespace Welridex.SearchEngine
         {
             // Item entries come out in dictionary order, which is not guaranteed to follow item
             // ids.
-            Dictionary<T,se_SearchItemEntry<T>>.ValueCollection items = m_Items.Values;
-            return items.GetEnumerator() ;
+            return m_Items.Values.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -105,8 +102,7 @@ namespace Welridex.SearchEngine
 
         public bool IsAssociatedToItem(T itemId)
         {
-            bool bIsAssociated = m_Items.ContainsKey(itemId);
-            return bIsAssociated;
+            return m_Items.ContainsKey(itemId);
         }
 
         public se_SearchItemEntry<T> GetIndexItemEntry(T itemId)

@@ -152,17 +152,17 @@ namespace Welridex.SearchEngine
                     string strSearchTerm = arrayOrderedTerms[index];
 
                     // see if the term we expect to find exists in the next sequential position
-                    se_SearchItemEntry<T_ID> itemEntryA = null;
+                    se_SearchItemEntry<T_ID> nextTermEntry = null;
                     // A later term that never occurs in the item ends the check at once, whatever
                     // other positions the first term has.
-                    if (!dicItem.TryGetValue(new se_SearchKeywordEntry<T_ID>(strSearchTerm), out itemEntryA))
+                    if (!dicItem.TryGetValue(new se_SearchKeywordEntry<T_ID>(strSearchTerm), out nextTermEntry))
                     {
                         // this keyword doesn't exist for this item - so it can't be ordered!
                         return false; // not ordered.
                     }
 
                     // if we missed this search term then it's sure not to be in this doc and sure to be in others (in phrase)
-                    if (!itemEntryA.ContainsPosition(iTermPos + index))
+                    if (!nextTermEntry.ContainsPosition(iTermPos + index))
                     {
                         break;
                     }

@@ -82,11 +82,11 @@ namespace Welridex.SearchEngine
                 String strValue = m.Value;
                 if (strValue.Length > 2)
                 {
-                    String[] strExtraced = ExtractTerms(strValue.Substring(1, strValue.Length - 2));
+                    String[] strExtracted = ExtractTerms(strValue.Substring(1, strValue.Length - 2));
                     // Phrases that yield no terms, such as "a", are not added.
-                    if (strExtraced.Length > 0)
+                    if (strExtracted.Length > 0)
                     {
-                        result.AddLast(strExtraced);
+                        result.AddLast(strExtracted);
                     }
                 }
             }
