@@ -113,12 +113,12 @@ namespace BrowserUtil
                 }
 
                 // The pump thread adds to the set, so it is read under its lock.
-                bool failedBefore;
+                bool requestedBefore;
                 lock (_requestedItems)
-                    failedBefore = _requestedItems.Contains(item);
+                    requestedBefore = _requestedItems.Contains(item);
                 // An item is dropped only once it has been requested before and has failed at
                 // least MaxFailedCount (5) times.
-                if (failedBefore && (item.FailedCount >= MaxFailedCount))
+                if (requestedBefore && (item.FailedCount >= MaxFailedCount))
                 {// we have tried too many times and failed for this one
                     continue;
                 }

@@ -480,8 +480,8 @@ namespace BrowserUtil
                     //
                     // Find the panel item for first visible item
                     //
-                    IItemContainerGenerator iig = this.ItemContainerGenerator;
-                    GeneratorPosition position = iig.GeneratorPositionFromIndex(CachedFirstVisibleDataItem);
+                    IItemContainerGenerator generator = this.ItemContainerGenerator;
+                    GeneratorPosition position = generator.GeneratorPositionFromIndex(CachedFirstVisibleDataItem);
                     // Offset 0 means the first visible item already has a child at position.Index;
                     // otherwise its child goes after the previous realized one.
                     indexOnPanel = (0 == position.Offset) ? position.Index : position.Index + 1;
@@ -489,12 +489,12 @@ namespace BrowserUtil
                     //
                     // Calculate or re-calculate the region of the item                    
                     //
-                    using (iig.StartAt(position, GeneratorDirection.Forward, true))
+                    using (generator.StartAt(position, GeneratorDirection.Forward, true))
                     {
                         for (dataItemIndex = CachedFirstVisibleDataItem; dataItemIndex <= CachedLastVisibleDataItem;
                              dataItemIndex++, indexOnPanel++)
                         {
-                            svTile = iig.GenerateNext(out isNewlyRealized) as UIElement;
+                            svTile = generator.GenerateNext(out isNewlyRealized) as UIElement;
                             if (isNewlyRealized)
                             {
                                 if (indexOnPanel >= children.Count)
@@ -507,14 +507,14 @@ namespace BrowserUtil
                                     this.InsertInternalChild(indexOnPanel, svTile);
                                 }
 
-                                iig.PrepareItemContainer(svTile);
+                                generator.PrepareItemContainer(svTile);
                             }
                             else
                             {
                                 if (children[indexOnPanel] != svTile)
                                 {
                                     Debug.WriteLine("UIElement is in wrong position");
-                                };
+                                }
                             }                       
                         }
                     }
