@@ -189,12 +189,12 @@ namespace JalroZo
                 response = request.GetResponse() as HttpWebResponse;
                 remoteFile = response.GetResponseStream();
                 byte[] buffer = new byte[512];
-                int count = remoteFile.Read(buffer, 0, 512);
+                int count = remoteFile.Read(buffer, 0, buffer.Length);
                 while (count > 0 && !downloader.CancellationPending)
                 {
                     localFile.Write(buffer, 0, count);
                     downloadPosition += count;
-                    count = remoteFile.Read(buffer, 0, 512);
+                    count = remoteFile.Read(buffer, 0, buffer.Length);
                     downloader.ReportProgress((int)((double)downloadPosition / (double)info.RemoteFileSize * 100.00));
                 }
 
@@ -232,7 +232,7 @@ namespace JalroZo
         {
             try
             {
-                _updateService.GetUpdateIds((int)UPDATER_ID, 1, 0, 0, 0);
+                _updateService.GetUpdateIds(UPDATER_ID, 1, 0, 0, 0);
                 return true;
             }
             catch (Exception ex)
@@ -250,9 +250,7 @@ namespace JalroZo
             {
                 try
                 {
-                    string retval;
-                    retval = _updateService.GetUpdateIds((int)nProductId, (ushort)version.Major, (ushort)version.Minor, (ushort)version.Build, (ushort)version.Revision);
-                    return retval;
+                    return _updateService.GetUpdateIds(nProductId, (ushort)version.Major, (ushort)version.Minor, (ushort)version.Build, (ushort)version.Revision);
                 }
                 catch (Exception ex)
                 {
@@ -271,14 +269,14 @@ namespace JalroZo
             {
                 try
                 {
-                    string Ids2Parse = _updateService.GetUpdateIds((int)nProductId, (ushort)version.Major, (ushort)version.Minor, (ushort)version.Build, (ushort)version.Revision);
-                    int colonPos = Ids2Parse.IndexOf(':');
+                    string idsToParse = _updateService.GetUpdateIds(nProductId, (ushort)version.Major, (ushort)version.Minor, (ushort)version.Build, (ushort)version.Revision);
+                    int colonPos = idsToParse.IndexOf(':');
                     if (0 > colonPos)
                     {
                         throw new MivoTroException("The return message from GetUpdateIds() doesn't contains colon.");
                     }
 
-                    string strIdsCount = Ids2Parse.Substring(0, colonPos);
+                    string strIdsCount = idsToParse.Substring(0, colonPos);
 
                     int idCount;
                     if (!int.TryParse(strIdsCount, out idCount))
@@ -295,7 +293,7 @@ namespace JalroZo
                         throw new MivoTroNoErrorException();
                     }
 
-                    string updateStr = Ids2Parse.Substring(colonPos + 1);
+                    string updateStr = idsToParse.Substring(colonPos + 1);
                     foreach (var realId in updateStr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         int id;
@@ -713,8 +711,7 @@ namespace JalroZo
                 {
                     Process p = new Process();
                     p.StartInfo.FileName = updatefile;
-                    string directory = Path.GetDirectoryName(updatefile);
-                    p.StartInfo.WorkingDirectory = directory;
+                    p.StartInfo.WorkingDirectory = Path.GetDirectoryName(updatefile);
                     p.Start();
                     return true;
                 }
