@@ -180,30 +180,30 @@ namespace Telranix.ReminderApp
         private bool LaunchGreetingCardFactory()
         {
             Microsoft.Win32.RegistryKey local = Microsoft.Win32.Registry.LocalMachine;
-            Microsoft.Win32.RegistryKey lk1 = local.OpenSubKey(REGEDIT_SOFTWARE, false);
-            if (lk1 == null) return false;
-            Microsoft.Win32.RegistryKey lk2 = lk1.OpenSubKey(REGEDIT_WELRIDEX, false);
-            lk1.Close();
-            if (lk2 == null) return false;
-            Microsoft.Win32.RegistryKey lk3 = lk2.OpenSubKey(REGEDIT_GREETING_CARD, false);
-            lk2.Close();
-            if (lk3 == null) return false;
-            object installPath = lk3.GetValue(REGEDIT_INSTALL_PATH);
-            lk3.Close();
+            Microsoft.Win32.RegistryKey softwareKey = local.OpenSubKey(REGEDIT_SOFTWARE, false);
+            if (softwareKey == null) return false;
+            Microsoft.Win32.RegistryKey makerKey = softwareKey.OpenSubKey(REGEDIT_WELRIDEX, false);
+            softwareKey.Close();
+            if (makerKey == null) return false;
+            Microsoft.Win32.RegistryKey greetingCardKey = makerKey.OpenSubKey(REGEDIT_GREETING_CARD, false);
+            makerKey.Close();
+            if (greetingCardKey == null) return false;
+            object installPath = greetingCardKey.GetValue(REGEDIT_INSTALL_PATH);
+            greetingCardKey.Close();
             if (installPath == null) return false;
             StringBuilder sb = new StringBuilder(installPath.ToString());
             sb.Append(SOFTWARE_APP_NAME);
             if (!System.IO.File.Exists(sb.ToString())) return false;
-            System.Diagnostics.Process lproc = new System.Diagnostics.Process();
-            lproc.StartInfo.FileName = sb.ToString();
-            lproc.Start();
+            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            process.StartInfo.FileName = sb.ToString();
+            process.Start();
             return true;
         }
         private void NotifyIconMouseClick(object sender, MouseEventArgs e)
         {
-            Win32.POINT lp;
-            Win32.GetCursorPos(out lp);            
-            PopBalloonTipWindow(new System.Drawing.Point(lp.X, lp.Y));
+            Win32.POINT cursor;
+            Win32.GetCursorPos(out cursor);            
+            PopBalloonTipWindow(new System.Drawing.Point(cursor.X, cursor.Y));
         }
         /// <summary>
         /// UpdateLayout refreshes ActualWidth and ActualHeight for the new text before the window

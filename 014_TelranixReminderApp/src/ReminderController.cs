@@ -28,10 +28,9 @@ namespace Telranix.ReminderApp
         public static void Main(string[] args)
         {
             // Single instance checking
-            IntPtr hEvent = IntPtr.Zero;
             // If the named event already exists, another copy is running and this one exits. This
             // copy creates the event further down and holds it until Run returns.
-            hEvent = AddressBook.CommonUtil.Win32APIs.OpenEvent((uint)(AddressBook.CommonUtil.Win32APIs.EVENT_ALL_ACCESS), false, AddressBookCore.REMINDER_APP_EVENT_NAME);
+            IntPtr hEvent = AddressBook.CommonUtil.Win32APIs.OpenEvent(AddressBook.CommonUtil.Win32APIs.EVENT_ALL_ACCESS, false, AddressBookCore.REMINDER_APP_EVENT_NAME);
             if (IntPtr.Zero != hEvent)
             {
                 AddressBook.CommonUtil.Win32APIs.CloseHandle(hEvent);
@@ -78,8 +77,7 @@ namespace Telranix.ReminderApp
             // it.
             if (!Directory.Exists(dbPath)) Directory.CreateDirectory(dbPath);
             string dbFileName = AddressBook.DataLayer.Configuration.AddressBookDBFileName;
-            AddressBook.DataLayer.Db db;
-            db = new AddressBook.DataLayer.Db(new AddressBook.DataLayer.SqlCeDbImp(new AddressBook.DataLayer.SqlCeDbImp.ConnectionInfo(dbFileName, "")));        
+            AddressBook.DataLayer.Db db = new AddressBook.DataLayer.Db(new AddressBook.DataLayer.SqlCeDbImp(new AddressBook.DataLayer.SqlCeDbImp.ConnectionInfo(dbFileName, "")));        
             DataObjectManager.Initialize(db);
 
             List<ITaskProvider> tp= new List<ITaskProvider>();
@@ -115,13 +113,13 @@ namespace Telranix.ReminderApp
             // to quit.
             IntPtr hEvent = AddressBook.CommonUtil.Win32APIs.CreateEvent(IntPtr.Zero, false, false, AddressBookCore.REMINDER_APP_TERMINATE);
             if (IntPtr.Zero == hEvent) throw new Exception("Create Event Failed");
-            // UInt32.MaxValue is INFINITE, so the wait has no timeout.
-            AddressBook.CommonUtil.Win32APIs.WaitForSingleObject(hEvent, UInt32.MaxValue);
+            // The wait has no timeout.
+            AddressBook.CommonUtil.Win32APIs.WaitForSingleObject(hEvent, AddressBook.CommonUtil.Win32APIs.INFINITE);
             AddressBook.CommonUtil.Win32APIs.CloseHandle(hEvent);            
             
             // If a process has created the schedule-end event, it is signaled. If not, this step
             // is skipped.
-            IntPtr hEventScheduleProcess = AddressBook.CommonUtil.Win32APIs.OpenEvent((uint)(AddressBook.CommonUtil.Win32APIs.EVENT_ALL_ACCESS), false, "NovelEndSchedule");
+            IntPtr hEventScheduleProcess = AddressBook.CommonUtil.Win32APIs.OpenEvent(AddressBook.CommonUtil.Win32APIs.EVENT_ALL_ACCESS, false, Scheduler.NOVEL_END_SCHEDULE_EVENT);
             if (hEventScheduleProcess != IntPtr.Zero)
             {
                 AddressBook.CommonUtil.Win32APIs.SetEvent(hEventScheduleProcess);
@@ -319,24 +317,24 @@ namespace Telranix.ReminderApp
             // A task counts as finished when it is not in the running list.
             ClassifySchedulingReminderTasks(schedulingTasks, runningTasks, out finishedTasks, out unfinishedTasks);
             // update if it's changed( update periodically)
-            ReminderTask lOrignailTask;
+            ReminderTask scheduledTask;
             foreach (ReminderTask newTask in latestTasks)
             {
-                lOrignailTask = FindReminderTaskByGUID(schedulingTasks, newTask);
-                if (lOrignailTask != null)
+                scheduledTask = FindReminderTaskByGUID(schedulingTasks, newTask);
+                if (scheduledTask != null)
                 {
-                    if (!newTask.ReminderEvent.BusinessValueEquals(lOrignailTask.ReminderEvent))
+                    if (!newTask.ReminderEvent.BusinessValueEquals(scheduledTask.ReminderEvent))
                     {
                         schedulerTasks.Add(newTask);                       
 
-                        if (finishedTasks.Contains(lOrignailTask))
+                        if (finishedTasks.Contains(scheduledTask))
                         {
-                            schedulerTasks.Remove(lOrignailTask);
+                            schedulerTasks.Remove(scheduledTask);
                         }
                         else
                         {
                             // not finished, remove it after it even runs
-                            lOrignailTask.SuicideOnFinish = true;
+                            scheduledTask.SuicideOnFinish = true;
                         }                        
                     }
                 }
@@ -346,13 +344,13 @@ namespace Telranix.ReminderApp
                     schedulerTasks.Add(newTask);
                 }
             }
-            ReminderTask litem;
+            ReminderTask latestTask;
             // The loop walks the converted copy, so removing from schedulerTasks inside it is
             // allowed.
             foreach (ReminderTask originalTask in schedulingTasks)
             {
-                litem = FindReminderTaskByGUID(latestTasks, originalTask);
-                if (litem == null)
+                latestTask = FindReminderTaskByGUID(latestTasks, originalTask);
+                if (latestTask == null)
                 {
                     if (finishedTasks.Contains(originalTask))
                     {
@@ -373,11 +371,11 @@ namespace Telranix.ReminderApp
         private List<ReminderTask> ConvertToReminderTasks(List<ITask> generalTasks)
         {
             List<ReminderTask> reminderTasks = new List<ReminderTask>();
-            foreach (ITask lElement in generalTasks)
+            foreach (ITask task in generalTasks)
             {
-                if (lElement is ReminderTask)
+                if (task is ReminderTask)
                 {
-                    reminderTasks.Add(lElement as ReminderTask);
+                    reminderTasks.Add(task as ReminderTask);
                 }
             }
             return reminderTasks;
