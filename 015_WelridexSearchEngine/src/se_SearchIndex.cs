@@ -138,10 +138,10 @@ namespace Welridex.SearchEngine
             // Make all keywords uppercase
             searchExpression = searchExpression.ToUpper();
 
-            string originalExpression = searchExpression.Trim();
+            string markedExpression = searchExpression.Trim();
 
             // First we split the expression on single quoted parts so OR inside them can be marked as [[OR]]
-            string[] sepExpr = Regex.Split(originalExpression, "' '");
+            string[] sepExpr = Regex.Split(markedExpression, "' '");
 
             // Splitting on "' '" drops the quotes at each cut, so they are put back on each piece.
             if (sepExpr.Length > 1)
@@ -165,22 +165,22 @@ namespace Welridex.SearchEngine
                 if (possibleORstring.StartsWith("'") && possibleORstring.EndsWith("'") && possibleORstring.Contains("OR"))
                 {
                     var replaceString = possibleORstring.Replace("OR", "[[OR]]");
-                    originalExpression = originalExpression.Replace(possibleORstring, replaceString);
+                    markedExpression = markedExpression.Replace(possibleORstring, replaceString);
                 }
             }
 
-            sepExpr = Regex.Split(originalExpression, "(\"[^\"]+\")");
+            sepExpr = Regex.Split(markedExpression, "(\"[^\"]+\")");
             foreach (var possibleORstring in sepExpr)
             {
                 if (possibleORstring.StartsWith("\"") && possibleORstring.EndsWith("\"") && possibleORstring.Contains("OR"))
                 {
                     var replaceString = possibleORstring.Replace("OR", "[[OR]]");
-                    originalExpression = originalExpression.Replace(possibleORstring, replaceString);
+                    markedExpression = markedExpression.Replace(possibleORstring, replaceString);
                 }
             }
 
             // Split the expression on the OR terms
-            var termSplit = Regex.Split(originalExpression, " OR ");
+            var termSplit = Regex.Split(markedExpression, " OR ");
             List<List<string>> searchPermutations = new List<List<string>>();
             foreach (var possibleTerms in termSplit)
             {

@@ -65,14 +65,12 @@ namespace Welridex.SearchEngine
         /// </summary>
         public int GetPositionIndex(int iPosition)
         {
-            int iIndex = m_TermPositions.BinarySearch(iPosition);
-            return iIndex;
+            return m_TermPositions.BinarySearch(iPosition);
         }
 
         public bool ContainsPosition(int iPosition)
         {
-            bool bContains = (GetPositionIndex(iPosition) >= 0);
-            return bContains;
+            return GetPositionIndex(iPosition) >= 0;
         }
 
         #endregion
@@ -108,8 +106,7 @@ namespace Welridex.SearchEngine
 
             while (cTermPositions-- > 0)
             {
-                int iPosition = reader.ReadInt32();
-                m_TermPositions.Add(iPosition);
+                m_TermPositions.Add(reader.ReadInt32());
             }
         }
 

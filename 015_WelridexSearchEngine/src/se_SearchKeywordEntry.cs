@@ -37,9 +37,7 @@ namespace Welridex.SearchEngine
         public int CompareTo(se_SearchKeywordEntry<T> rhs)
         {
             // A case-insensitive compare is the order that m_Index's binary searches rely on.
-            int iResult = string.Compare(m_strKeyword, rhs.m_strKeyword, true);
-
-            return iResult;
+            return string.Compare(m_strKeyword, rhs.m_strKeyword, true);
         }
 
         #endregion
@@ -80,9 +78,7 @@ namespace Welridex.SearchEngine
         /// </summary>
         public override int GetHashCode()
         {
-            int iHashCode = m_strKeyword.GetHashCode();
-
-            return iHashCode;
+            return m_strKeyword.GetHashCode();
         }
 
         #endregion
@@ -91,8 +87,7 @@ namespace Welridex.SearchEngine
 
         public IEnumerator<se_SearchItemEntry<T>> GetEnumerator()
         {
-            Dictionary<T, se_SearchItemEntry<T>>.ValueCollection entries = m_Items.Values;
-            return entries.GetEnumerator();
+            return m_Items.Values.GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -106,9 +101,7 @@ namespace Welridex.SearchEngine
 
         public bool IsAssociatedToItem(T itemId)
         {
-            bool bExists = m_Items.ContainsKey(itemId);
-
-            return bExists;
+            return m_Items.ContainsKey(itemId);
         }
 
         public se_SearchItemEntry<T> GetIndexItemEntry(T itemId)
@@ -235,8 +228,7 @@ namespace Welridex.SearchEngine
         /// </summary>
         public override int GetHashCode()
         {
-            int iHashCode = StringComparer.CurrentCultureIgnoreCase.GetHashCode(m_Id);
-            return iHashCode;
+            return StringComparer.CurrentCultureIgnoreCase.GetHashCode(m_Id);
         }
 
         #endregion
@@ -278,8 +270,7 @@ namespace Welridex.SearchEngine
         /// </summary>
         public int CompareTo(se_SearchItemIntId rhs)
         {
-            int diff = m_Id.CompareTo(rhs.m_Id);
-            return diff;
+            return m_Id.CompareTo(rhs.m_Id);
         }
 
         #endregion
@@ -293,8 +284,7 @@ namespace Welridex.SearchEngine
 
         public override int GetHashCode()
         {
-            int iHashCode = m_Id.GetHashCode();
-            return iHashCode;
+            return m_Id.GetHashCode();
         }
 
         #endregion

@@ -163,7 +163,7 @@ namespace Welridex.SearchEngine
 
         public static se_SearchResult<T_ID> Intersect(se_SearchResult<T_ID> setA, se_SearchResult<T_ID> setB)
         {
-            se_SearchResult<T_ID> resultResult = new se_SearchResult<T_ID>();
+            se_SearchResult<T_ID> intersection = new se_SearchResult<T_ID>();
 
             // When the counts are equal, setB is the one iterated.
             se_SearchResult<T_ID> candidateSet = setA.Count < setB.Count ? setA : setB;
@@ -187,39 +187,39 @@ namespace Welridex.SearchEngine
                         }
                     }
 
-                    resultResult.m_Items.Add(idKeyItemEntryPair.Key, netItemEntries);
+                    intersection.m_Items.Add(idKeyItemEntryPair.Key, netItemEntries);
                 }
             }
-            return resultResult;
+            return intersection;
         }
 
         public static se_SearchResult<T_ID> Union(se_SearchResult<T_ID> setA, se_SearchResult<T_ID> setB)
         {
-            se_SearchResult<T_ID> resultResult = new se_SearchResult<T_ID>();
-            resultResult.m_Items = new Dictionary<T_ID, Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>>(setA.m_Items);
+            se_SearchResult<T_ID> union = new se_SearchResult<T_ID>();
+            union.m_Items = new Dictionary<T_ID, Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>>(setA.m_Items);
             foreach (KeyValuePair<T_ID, Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>> idKeyItemPair in setB.m_Items)
             {
                 // Ids with no keyword entries in setB are not added.
                 if (idKeyItemPair.Value == null)
                     continue;
 
-                if (resultResult.m_Items.ContainsKey(idKeyItemPair.Key) == false || resultResult.m_Items[idKeyItemPair.Key] == null)
+                if (union.m_Items.ContainsKey(idKeyItemPair.Key) == false || union.m_Items[idKeyItemPair.Key] == null)
                 {
-                    resultResult.m_Items[idKeyItemPair.Key] = idKeyItemPair.Value;
+                    union.m_Items[idKeyItemPair.Key] = idKeyItemPair.Value;
                 }
                 else
                 {
                     // setA's keyword map is copied first, so the union leaves setA unchanged.
-                    resultResult.m_Items[idKeyItemPair.Key] = new Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>(resultResult.m_Items[idKeyItemPair.Key]);
+                    union.m_Items[idKeyItemPair.Key] = new Dictionary<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>>(union.m_Items[idKeyItemPair.Key]);
                     foreach (KeyValuePair<se_SearchKeywordEntry<T_ID>, se_SearchItemEntry<T_ID>> keyItemEntryPair in idKeyItemPair.Value)
                     {
                         // For the same keyword, setB's item entry replaces setA's.
-                        resultResult.m_Items[idKeyItemPair.Key][keyItemEntryPair.Key] = keyItemEntryPair.Value;
+                        union.m_Items[idKeyItemPair.Key][keyItemEntryPair.Key] = keyItemEntryPair.Value;
                     }
                 }
             }
 
-            return resultResult;
+            return union;
         }
 
         #endregion

@@ -50,14 +50,14 @@ namespace Welridex.SearchEngine.Controls
 
         private static void TextPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
-            se_SearchTextBox sTB = (se_SearchTextBox)sender;
-            bool bContainsText = sTB.Text.Length > 0;
+            se_SearchTextBox box = (se_SearchTextBox)sender;
+            bool bContainsText = box.Text.Length > 0;
 
             // Writes only when the flag flips, so typing more characters into a box that already
             // has text sends no extra change notifications.
-            if (bContainsText != sTB.ContainsSearchText)
+            if (bContainsText != box.ContainsSearchText)
             {
-                sTB.SetValue(ContainsSearchTextPropertyKey, bContainsText);
+                box.SetValue(ContainsSearchTextPropertyKey, bContainsText);
             }
         }
 
