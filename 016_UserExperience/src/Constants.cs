@@ -92,8 +92,8 @@ namespace UserExperience
         public const int netConnNameEventID = 516;
         public const int scrNumEventID = 517;
         public const int scrOrientEventID = 518;
-        public const int scrRolutionEventID = 519;
-        public const int scrBitsPixentEventID = 520;
+        public const int scrResolutionEventID = 519;
+        public const int scrBitsPixelEventID = 520;
         public const int scrDPIEventID = 521;
 
         public const int rateEventType = 8;
@@ -112,7 +112,7 @@ namespace UserExperience
         /// text leaves the rest of that field unused.
         /// </summary>
         public const string fileID = "Telranix";
-        public const short userIDLenth = 36;
+        public const short userIDLength = 36;
         public const short productIDLength = 4;
         public const short productVerLength = 20;
         public const short instanceIDLength = 36;
@@ -152,7 +152,7 @@ namespace UserExperience
         public const string xmlLogFileElement = "LogFile";
         public const string xmlUserID = "UserID";
         public const string xmlProductID = "ProductID";
-        public const string xmlProductVesrion = "ProductVersion";
+        public const string xmlProductVersion = "ProductVersion";
         public const string xmlInstanceID = "InstanceID";
         public const string xmlEventDataBlock = "EventDataBlock";
         public const string xmlEventDataTime = "EventDateTime";

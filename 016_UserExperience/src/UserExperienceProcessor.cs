@@ -155,7 +155,7 @@ namespace UserExperience
                 // Only the newest 15 files are meant to be kept. Names are yyyyMMddHHmmss
                 // timestamps, so an ascending sort puts the oldest first, and the oldest are the
                 // ones deleted.
-                if (binFileList.Count > 15)
+                if (binFileList.Count > Constants.logFileNumberLimit)
                 {
                     // This is getting very strange, but
                     // sometimes the log file cleaner cannot clean files
@@ -164,7 +164,7 @@ namespace UserExperience
                     // to avoid this, we just simply remove some logs files
                     // from the list if there are too many
                     binFileList.Sort();
-                    for (int k = binFileList.Count - 15; k > 0; k--)
+                    for (int k = binFileList.Count - Constants.logFileNumberLimit; k > 0; k--)
                     {
                         // A failed delete is ignored. The name is still dropped from the list, so
                         // that file is not sent in this pass.
@@ -246,7 +246,7 @@ namespace UserExperience
                 DataPackage dp = new DataPackage();
                 dp.eventDateTime = DateTime.Now;
                 dp.eventType = (int)EventType.OSInformation;
-                dp.eventID = 500 + i;
+                dp.eventID = Constants.osNameEventID + i;
                 dp.eventMessage = osInfo[i];
                 userInfoList.Add(dp);
             }
@@ -274,7 +274,7 @@ namespace UserExperience
                     DataPackage dp = new DataPackage();
                     dp.eventDateTime = DateTime.Now;
                     dp.eventType = (int)EventType.HardWareInformation;
-                    dp.eventID = 510 + i;
+                    dp.eventID = Constants.hwCPUEventID + i;
                     dp.eventMessage = hardInfo[i];
                     userInfoList.Add(dp);
                 }
@@ -290,7 +290,7 @@ namespace UserExperience
                     DataPackage dp = new DataPackage();
                     dp.eventDateTime = DateTime.Now;
                     dp.eventType = (int)EventType.RateInformation;
-                    dp.eventID = 530 + i;
+                    dp.eventID = Constants.rateSysEventID + i;
                     dp.eventMessage = rateInfo[i];
                     userInfoList.Add(dp);
                 }
@@ -342,15 +342,15 @@ namespace UserExperience
             FileInfo fInfo = new FileInfo(userInfoFile);
             // Only a file of exactly 36 bytes is read. Any other length returns an empty string,
             // which makes VerifyUserInfo generate and save a new ID.
-            if (fInfo.Length == 36)
+            if (fInfo.Length == Constants.userIDLength)
             {
                 try
                 {
-                    uiByteArray = new byte[36];
+                    uiByteArray = new byte[Constants.userIDLength];
                     fileIn = new FileStream(userInfoFile, FileMode.Open, FileAccess.Read);
                     binReader = new BinaryReader(fileIn);
-                    binReader.Read(uiByteArray, 0, 36);
-                    userIDStr = Encoding.UTF8.GetString(uiByteArray, 0, 36);
+                    binReader.Read(uiByteArray, 0, Constants.userIDLength);
+                    userIDStr = Encoding.UTF8.GetString(uiByteArray, 0, Constants.userIDLength);
                 }
                 catch (Exception ex)
                 {
@@ -431,7 +431,7 @@ namespace UserExperience
                         FileInfo fInfo = new FileInfo(logFile);
                         // The limit is 32 KB (32768). The new block's character count is added to
                         // the file's byte count as an estimate.
-                        if ((fInfo.Length + xBlockNode.InnerXml.Length) < (1024 * 32))
+                        if ((fInfo.Length + xBlockNode.InnerXml.Length) < Constants.logFileSizeLimit)
                         {
                             headerValid = CompareHeaderXml(xmlDoc);
                             if (headerValid)
@@ -477,8 +477,8 @@ namespace UserExperience
             XmlDocument xmlDoc = new XmlDocument();
 
             // Create Xml Processing Instruction
-            XmlProcessingInstruction xPI = xmlDoc.CreateProcessingInstruction("xml",
-                                           "version='1.0' encoding='utf-8'");
+            XmlProcessingInstruction xPI = xmlDoc.CreateProcessingInstruction(Constants.xmlTarget,
+                                           Constants.xmlPIData);
             xmlDoc.AppendChild(xPI);
             
             // Create header
@@ -733,7 +733,7 @@ namespace UserExperience
                 // A block is appended only while the file stays under 32768 bytes. For example, a
                 // 32750-byte file plus a 22-byte block (22 being the smallest block) starts a new
                 // file.
-                if ((fInfo.Length + blockData.Length) < (1024 * 32))
+                if ((fInfo.Length + blockData.Length) < Constants.logFileSizeLimit)
                 {
                     // Appending needs an identical header. A new sign-in (new user ID) or a new
                     // instance ID therefore starts a new file.
@@ -776,7 +776,7 @@ namespace UserExperience
             try
             {
                 // 120 = 10 + 36 + 4 + 20 + 36 + 14 (reserved);
-                // foreach = artise, userID, productID, productVersion, instanceID;
+                // foreach = fileID, userID, productID, productVersion, instanceID;
                 headerBytes = CreateHeaderBinaryData();
                 // Only a null header stops the file from being created. CreateHeaderBinaryData
                 // returns the partly filled array when a copy fails.
@@ -859,19 +859,19 @@ namespace UserExperience
         private bool CompareHeaderBinary(string logFile)
         {
             // 120 = 10 + 36 + 4 + 20 + 36 + 14 (reserved);
-            // foreach = artise, userID, productID, productVersion, instanceID
+            // foreach = fileID, userID, productID, productVersion, instanceID
             FileStream fileIn = null;
             BinaryReader binReader = null;
             byte[] headerData = null;
             try
             {
-                headerData = new byte[120];
+                headerData = new byte[Constants.headerTotalLength];
                 fileIn = new FileStream(logFile, FileMode.Open, FileAccess.Read);
                 binReader = new BinaryReader(fileIn);
 
                 // Reads the fixed 120-byte header. Field offsets are 0 (marker), 10 (user ID), 46
                 // (product ID), 50 (version) and 70 (instance ID).
-                binReader.Read(headerData, 0, 120);
+                binReader.Read(headerData, 0, Constants.headerTotalLength);
             }
             catch (Exception e)
             {
@@ -885,28 +885,28 @@ namespace UserExperience
                     fileIn.Close();
             }
 
-            if (headerData != null && headerData.Length == 120)
+            if (headerData != null && headerData.Length == Constants.headerTotalLength)
             {
                 try
                 {
                     int startPos = 0;
                     // artise
-                    string artise = Encoding.UTF8.GetString(headerData, startPos, 10).TrimEnd('\0');
-                    if (artise != "Telranix")
+                    string fileID = Encoding.UTF8.GetString(headerData, startPos, Constants.fileIDLength).TrimEnd('\0');
+                    if (fileID != Constants.fileID)
                     {
                         return false;
                     }
 
                     // userID
-                    startPos += 10;
-                    string userIDStr = Encoding.UTF8.GetString(headerData, startPos, 36).TrimEnd('\0');
+                    startPos += Constants.fileIDLength;
+                    string userIDStr = Encoding.UTF8.GetString(headerData, startPos, Constants.userIDLength).TrimEnd('\0');
                     if (userIDStr != userID)
                     {
                         return false;
                     }
 
                     // productID                    
-                    startPos += 36;
+                    startPos += Constants.userIDLength;
                     // The product ID is read in machine byte order, the same order BitConverter
                     // used when writing it.
                     int pID = BitConverter.ToInt32(headerData, startPos); // 4 bytes
@@ -916,17 +916,17 @@ namespace UserExperience
                     }
 
                     // productVersion
-                    startPos += 4;
-                    string proVer = Encoding.UTF8.GetString(headerData, startPos, 20).TrimEnd('\0');
+                    startPos += Constants.productIDLength;
+                    string proVer = Encoding.UTF8.GetString(headerData, startPos, Constants.productVerLength).TrimEnd('\0');
                     if (proVer != productVersion)
                     {
                         return false;
                     }
 
                     // instanceID
-                    startPos += 20;
+                    startPos += Constants.productVerLength;
                     // There is no trim here. A GUID string always fills all 36 bytes.
-                    string insIDStr = Encoding.UTF8.GetString(headerData, startPos, 36);
+                    string insIDStr = Encoding.UTF8.GetString(headerData, startPos, Constants.instanceIDLength);
                     if (insIDStr != instanceID.ToString())
                     {
                         return false;
@@ -953,34 +953,34 @@ namespace UserExperience
                 UTF8Encoding utf8Coding = new UTF8Encoding();
 
                 // 120 = 10 + 36 + 4 + 20 + 36 + 14 (reserved)
-                // foreach = artise, userID, productID, productVersion, instanceID
-                headerData = new byte[120];
+                // foreach = fileID, userID, productID, productVersion, instanceID
+                headerData = new byte[Constants.headerTotalLength];
 
                 int subStart = 0;
                 // The marker must fit in 10 bytes, and the version in 20 UTF-8 bytes. A longer
                 // value makes Array.Copy throw, and the header is returned only partly filled.
-                byte[] artiseBytes = utf8Coding.GetBytes("Telranix");
-                Array.Copy(artiseBytes, 0, headerData, subStart, artiseBytes.Length);
+                byte[] fileIDBytes = utf8Coding.GetBytes(Constants.fileID);
+                Array.Copy(fileIDBytes, 0, headerData, subStart, fileIDBytes.Length);
 
                 // UserID
-                subStart += 10;
+                subStart += Constants.fileIDLength;
                 // Before sign-in there is no user ID yet, and its bytes stay zero.
                 byte[] userIDBytes = utf8Coding.GetBytes(userID ?? string.Empty); // 36 bytes
                 Array.Copy(userIDBytes, 0, headerData, subStart, userIDBytes.Length);
 
                 // ProductID
-                subStart += 36;
+                subStart += Constants.userIDLength;
                 // A 4-byte int, written in machine byte order.
                 byte[] productIDBytes = BitConverter.GetBytes(productID); // 4 bytes
                 Array.Copy(productIDBytes, 0, headerData, subStart, productIDBytes.Length);
 
                 // ProductVersion
-                subStart += 4;
+                subStart += Constants.productIDLength;
                 byte[] productVerBytes = utf8Coding.GetBytes(productVersion); // 20 bytes
                 Array.Copy(productVerBytes, 0, headerData, subStart, productVerBytes.Length);
 
                 // InstanceID
-                subStart += 20;
+                subStart += Constants.productVerLength;
                 byte[] insIDBytes = utf8Coding.GetBytes(instanceID.ToString()); // 36 bytes
                 Array.Copy(insIDBytes, 0, headerData, subStart, insIDBytes.Length);
             }
@@ -1003,7 +1003,7 @@ namespace UserExperience
 
                 // Length::(blockLen - 4) = 14(dateTime) + 2(event Type) + 2(event ID) + substr(eventMessage)
                 // So if no event message = 18
-                int blockLen = 4 + 14 + 2 + 2 + utf8Coding.GetByteCount(dataPack.eventMessage ?? string.Empty);
+                int blockLen = Constants.blockLength + utf8Coding.GetByteCount(dataPack.eventMessage ?? string.Empty);
                 blockData = new byte[blockLen];
 
                 int subStart = 0;
@@ -1012,20 +1012,20 @@ namespace UserExperience
                 Array.Copy(blockLenByte, 0, blockData, subStart, blockLenByte.Length);
 
                 // EventDateTime
-                subStart += 4;
+                subStart += Constants.blockSizeLength;
                 // MMddyyyyHHmmss is always 14 ASCII digits, which fills its slot exactly.
                 byte[] eventDateByte = utf8Coding.GetBytes(dataPack.eventDateTime.ToString("MMddyyyyHHmmss")); // 14 bytes
                 Array.Copy(eventDateByte, 0, blockData, subStart, eventDateByte.Length);
 
                 // EventType
-                subStart += 14;
+                subStart += Constants.dateTimeLength;
                 // The value is narrowed to 16 bits. Types or IDs outside the short range wrap
                 // around.
                 byte[] eventTypeByte = BitConverter.GetBytes((short)(dataPack.eventType)); // 2 bytes
                 Array.Copy(eventTypeByte, 0, blockData, subStart, eventTypeByte.Length);
 
                 // EventID
-                subStart += 2;
+                subStart += Constants.eventTypeLength;
                 byte[] eventIDByte = BitConverter.GetBytes((short)(dataPack.eventID)); // 2 bytes
                 Array.Copy(eventIDByte, 0, blockData, subStart, eventIDByte.Length);
 
@@ -1033,7 +1033,7 @@ namespace UserExperience
                 if (!string.IsNullOrEmpty(dataPack.eventMessage))
                 {
                     // EventMessage                        
-                    subStart += 2;
+                    subStart += Constants.eventIDLength;
                     byte[] eventMsgByte = utf8Coding.GetBytes(dataPack.eventMessage); // ? bytes
                     Array.Copy(eventMsgByte, 0, blockData, subStart, eventMsgByte.Length);
                 }
@@ -1073,7 +1073,7 @@ namespace UserExperience
                 wsService.ReceiveEventDataCompleted += new ReceiveEventDataCompletedEventHandler(WebServiceCallBack);
                 // The call is asynchronous. The file is not deleted here, only later, when
                 // WebServiceCallBack gets the server's list of saved names.
-                wsService.ReceiveEventDataAsync(logData, logLen, fileName, "Binary", false);
+                wsService.ReceiveEventDataAsync(logData, logLen, fileName, Constants.logFileFormat, false);
 
                 // When we call WebService, we need to add the file name
                 // into the ToBeDelete fileName list
@@ -1166,7 +1166,7 @@ namespace UserExperience
                 wsService.Url = Settings.Default.UserExperienceRecorder_WebService_UserExperienceService;
                 // This call is synchronous. Unlike SendLogFile, the last argument is true for the
                 // zipped upload.
-                wsService.ReceiveEventData(zippedLogData, fileLength, sFiles, "Binary", true);
+                wsService.ReceiveEventData(zippedLogData, fileLength, sFiles, Constants.logFileFormat, true);
 
                 string[] fileNames = sFiles.Split(';');
                 foreach (string fileName in fileNames)

@@ -106,7 +106,7 @@ namespace UserExperience
                 DataPackage dataPackage  = new DataPackage();
                 dataPackage.eventDateTime = DateTime.Now;
                 // The startup event carries only a time and type, with no ID or message.
-                dataPackage.eventType     = 1;
+                dataPackage.eventType     = Constants.startupType;
                 syncPackageQueue.Enqueue (dataPackage);
             }
         }
@@ -157,14 +157,14 @@ namespace UserExperience
                 // Type 2 is a flush request: the caller waits up to 1000 ms for the worker to
                 // signal, then continues whether or not a signal came. The ID and message are not
                 // stored for it.
-                if (eventType == 2) {
+                if (eventType == Constants.shutdownType) {
                     AutoResetEvent syncEvent = new AutoResetEvent (false);
                     DataPackage dataPackage = new DataPackage();
                     dataPackage.eventDateTime   = DateTime.Now;
                     dataPackage.eventType       = eventType;
                     dataPackage.syncEventHandle = syncEvent;
                     syncPackageQueue.Enqueue (dataPackage);
-                    syncEvent.WaitOne (1000);
+                    syncEvent.WaitOne (Constants.syncWaitLimit);
                 }
 
                 else {
