@@ -87,11 +87,10 @@ namespace Telranix.WABContact
 		unsafe protected Contact ContactFromProp(uint nPropCount, _SPropValue *pProps)
 		{
 			Contact retval = null;
-			long nTimeValue1, nTimeValue2;
+			long birthdayFileTime, anniversaryFileTime;
 			uint i;
-			string wsz = null, wsz2 = null, wsz3 = null;
+			string displayName = null, givenName = null, familyName = null;
 
-			wsz = null;
 			retval = new Contact();
 		
 			// Each entry is matched on its full tag, so a property whose type bits differ from the
@@ -99,7 +98,7 @@ namespace Telranix.WABContact
 			// are ignored.
 			for(i = 0; i < nPropCount; i++, pProps++)
 			{
-				switch((UInt32) pProps->ulPropTag)
+				switch(pProps->ulPropTag)
 				{
 					case (UInt32)HexdecimalConstants.PR_GIVEN_NAME:
 						retval.GivenName = new string(pProps->value.lpszValue);
@@ -114,20 +113,20 @@ namespace Telranix.WABContact
 					// values.
 					if(null == retval.GivenName && null == retval.FamilyName)
 					{
-						wsz =  new string(pProps->value.lpszValue);
-						wsz2 = "";
-						wsz3 = "";
-						if(0 != ExtractGivenNameAndFamilyName(wsz, ref wsz2, ref wsz3))
+						displayName =  new string(pProps->value.lpszValue);
+						givenName = "";
+						familyName = "";
+						if(0 != ExtractGivenNameAndFamilyName(displayName, ref givenName, ref familyName))
 						{
-							retval.GivenName = wsz2;
-							retval.FamilyName = wsz3;
+							retval.GivenName = givenName;
+							retval.FamilyName = familyName;
 						}
 						// else the name could not be split into given name and
 						// family name, so the whole display name is kept in the
 						// GivenName property and the FamilyName is left blank.
 						else
 						{
-							retval.GivenName = wsz;
+							retval.GivenName = displayName;
 							retval.FamilyName = "";
 						}
 					}
@@ -175,19 +174,19 @@ namespace Telranix.WABContact
 						// FILETIME is two 32-bit halves; the casts to uint keep the low half from
 						// sign-extending before it is added to the shifted high half. For example,
 						// high 1 and low 2 give 4294967298 ticks of 100 ns since 1601.
-						nTimeValue1 = (uint)pProps->value.ft.dwHighDateTime;
-						nTimeValue1  = nTimeValue1 << 32;
-						nTimeValue1 += (uint)pProps->value.ft.dwLowDateTime;
+						birthdayFileTime = (uint)pProps->value.ft.dwHighDateTime;
+						birthdayFileTime  = birthdayFileTime << 32;
+						birthdayFileTime += (uint)pProps->value.ft.dwLowDateTime;
 						// FromFileTime returns local time, so the stored date can move across
 						// midnight relative to the UTC value held in the property.
-						retval.Birthday = DateTime.FromFileTime(nTimeValue1);
+						retval.Birthday = DateTime.FromFileTime(birthdayFileTime);
 					break;
 					case 0x3A410040 :
 						// Same 64-bit assembly as the birthday case, kept in its own variable.
-						nTimeValue2 = (uint)pProps->value.ft.dwHighDateTime;
-						nTimeValue2  = nTimeValue2 << 32;
-						nTimeValue2 += (uint)pProps->value.ft.dwLowDateTime;
-						retval.WeddingAnniversary = DateTime.FromFileTime(nTimeValue2);
+						anniversaryFileTime = (uint)pProps->value.ft.dwHighDateTime;
+						anniversaryFileTime  = anniversaryFileTime << 32;
+						anniversaryFileTime += (uint)pProps->value.ft.dwLowDateTime;
+						retval.WeddingAnniversary = DateTime.FromFileTime(anniversaryFileTime);
 						break;
 					case 0x3A29001E :
 						retval.StreetAddress = new string(pProps->value.lpszValue);
@@ -222,7 +221,6 @@ namespace Telranix.WABContact
 		{
 			string[] resultStringArray = null;
 			
-			resultStringArray = null;
 			char[] cSepChars = new char[2] {	',',	  
 											   ' '};				      
 										
