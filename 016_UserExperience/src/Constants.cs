@@ -329,7 +329,7 @@ namespace UserExperience
                 int[] rateSysEvent = new int[2] { (int)EventType.PCRATINGS, (int)EventID.SYS_RATE_SCORE };
                 int[] rateSubEvent = new int[2] { (int)EventType.PCRATINGS, (int)EventID.SYS_RATE_INFO };
                 int[] layoutSelectEvent = new int[2] { (int)EventType.COMMANDWITHCONTENT, (int)EventID.LAYOUT_SELECT };
-                int[] layoutAddFovoriteEvent = new int[2] { (int)EventType.COMMANDWITHCONTENT, (int)EventID.LAYOUT_ADDFAVORITE };
+                int[] layoutAddFavoriteEvent = new int[2] { (int)EventType.COMMANDWITHCONTENT, (int)EventID.LAYOUT_ADDFAVORITE };
 
                 int[] layoutRemoveFavoriteEvent = new int[2] { (int)EventType.COMMANDWITHCONTENT, (int)EventID.LAYOUT_REMOVEFAVORITE };
                 // Categories are set per action, not per group. Removing a single favourite uses
@@ -345,7 +345,7 @@ namespace UserExperience
                 int[] graphicFocusToneEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_FOCUSTONE };
                 int[] graphicImageLayoutEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_IMAGELAYOUT };
                 int[] graphicPaintToolsEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_PAINTTOOLS };
-                int[] graphicSPecialEffectsEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_SPECIALEFFECTS };
+                int[] graphicSpecialEffectsEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_SPECIALEFFECTS };
                 int[] graphicReShapeEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_RESHAPE };
 
                 int[] graphicAddFromCameraEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_ADDFROMCAMERA };
@@ -403,7 +403,7 @@ namespace UserExperience
                 int[] insertBasicShapeEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_BASICSHAPES }; // BasicShapes
                 int[] insertTriangleEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_TRIANGLE }; //Triangle
                 int[] insertEllipseEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_ELLIPSE }; //Ellipse
-                int[] insertRetangleEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_RECTANGLE }; //Retangle
+                int[] insertRectangleEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_RECTANGLE }; //Rectangle
                 int[] insertFillEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_FILL }; //Fill
                 int[] insertFrameEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_FRAME }; //Frame
                 int[] insertFillBackgroundEvent = new int[2] { (int)EventType.COMMAND, (int)EventID.GRAPHIC_INSERT_FILL_BACKGROUND }; //Fill Background
@@ -432,7 +432,7 @@ namespace UserExperience
                 eventTable.Add(Event.SYS_RATE_SCORE, rateSysEvent);
                 eventTable.Add(Event.SYS_RATE_INFO, rateSubEvent);
                 eventTable.Add(Event.LAYOUT_SELECT, layoutSelectEvent);
-                eventTable.Add(Event.LAYOUT_ADDFAVORITE, layoutAddFovoriteEvent);
+                eventTable.Add(Event.LAYOUT_ADDFAVORITE, layoutAddFavoriteEvent);
                 eventTable.Add(Event.LAYOUT_REMOVEFAVORITE, layoutRemoveFavoriteEvent);
                 eventTable.Add(Event.LAYOUT_REMOVEALLFAVORITES, layoutRemoveAllFavoriteEvent);
                 eventTable.Add(Event.GRAPHIC_ADDFROMFILE, graphicAddFromFileEvent);
@@ -443,7 +443,7 @@ namespace UserExperience
                 eventTable.Add(Event.GRAPHIC_FOCUSTONE, graphicFocusToneEvent);
                 eventTable.Add(Event.GRAPHIC_IMAGELAYOUT, graphicImageLayoutEvent);
                 eventTable.Add(Event.GRAPHIC_PAINTTOOLS, graphicPaintToolsEvent);
-                eventTable.Add(Event.GRAPHIC_SPECIALEFFECTS, graphicSPecialEffectsEvent);
+                eventTable.Add(Event.GRAPHIC_SPECIALEFFECTS, graphicSpecialEffectsEvent);
                 eventTable.Add(Event.GRAPHIC_RESHAPE, graphicReShapeEvent);
                 eventTable.Add(Event.GRAPHIC_ADDFROMCAMERA, graphicAddFromCameraEvent);
                 eventTable.Add(Event.GRAPHIC_ADDFROMIPHOTO, graphicAddFromIPhotoEvent);
@@ -488,7 +488,7 @@ namespace UserExperience
                 eventTable.Add(Event.GRAPHIC_INSERT_BASICSHAPES, insertBasicShapeEvent);
                 eventTable.Add(Event.GRAPHIC_INSERT_TRIANGLE, insertTriangleEvent);
                 eventTable.Add(Event.GRAPHIC_INSERT_ELLIPSE, insertEllipseEvent);
-                eventTable.Add(Event.GRAPHIC_INSERT_RECTANGLE, insertRetangleEvent);
+                eventTable.Add(Event.GRAPHIC_INSERT_RECTANGLE, insertRectangleEvent);
                 eventTable.Add(Event.GRAPHIC_INSERT_FILL, insertFillEvent);
                 eventTable.Add(Event.GRAPHIC_INSERT_FRAME, insertFrameEvent);
                 eventTable.Add(Event.GRAPHIC_INSERT_FILL_BACKGROUND, insertFillBackgroundEvent);
