@@ -890,7 +890,7 @@ namespace UserExperience
                 try
                 {
                     int startPos = 0;
-                    // artise
+                    // fileID
                     string fileID = Encoding.UTF8.GetString(headerData, startPos, Constants.fileIDLength).TrimEnd('\0');
                     if (fileID != Constants.fileID)
                     {
